@@ -1,0 +1,60 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace JalsaLia.UI.Core.Controls
+{
+    /// <summary>
+    /// Custom ListBox that scrolls item into view in 2 situations
+    /// 1. When item become selected (using item or mouse) 
+    /// 2. When item is selected and we control becomes visible
+    /// </summary>
+    public class AutoScrollListBox : ListBox
+    {
+        /// <summary>
+        /// Default ctr
+        /// </summary>
+        public AutoScrollListBox()
+        {
+            this.SelectionChanged += new SelectionChangedEventHandler(SelectionChangedHandler);
+            this.Loaded += new RoutedEventHandler(LoadedHandler);
+        }
+
+        private void LoadedHandler(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Covers a selection made before the list loaded, so the selected entry is in view
+                // once the list is shown.
+                if (this.IsVisible && this.SelectedItem != null)
+                {
+                    // Forces a layout pass so the item containers exist before ScrollIntoView
+                    // looks for the selected item.
+                    this.UpdateLayout();
+                    ScrollIntoView(this.SelectedItem);
+                }
+            }
+            catch
+            {
+                // Adding this to prevent any issues before this gets formed....
+            }
+        }
+
+        private void SelectionChangedHandler(object sender, SelectionChangedEventArgs e)
+        {
+            try
+            {
+                // SelectedItem is null when the selection was cleared, and a hidden list has no
+                // layout to scroll.
+                if (e.AddedItems != null && this.SelectedItem != null && this.IsVisible)
+                {
+                    this.UpdateLayout();
+                    ScrollIntoView(this.SelectedItem);
+                }
+            }
+            catch
+            {
+                // Adding this to prevent any issues before this gets formed....
+            }
+        }
+    }
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
+using System.Windows;
+using System.Windows.Interop;
+
+using TalbeRel.Excel.Format;
+
+namespace TalbeRel.Excel
+{
+    /// <summary>
+    /// ExcelCreaterのシングルトン
+    /// </summary>
+    class ExcelCreater
+    {
+        public XlsHeader ViewHeader { set; get; }
+        public XlsFooter ViewFooter { set; get; }
+
+
+        private ExcelCreater _Instance;
+        public ExcelCreater Instance
+        {
+            get
+            {
+                if (_Instance == null)
+                {
+                    _Instance = new ExcelCreater();
+                }
+                return _Instance;
+            }
+        }
+
+        private object GetObjValue(object obj, String keyName)
+        {
+            try
+            {
+                var key = keyName;
+                var bindKey = String.Empty;
+                if (keyName.Contains("."))
+                {
+                    var node1 = key.Substring(0, key.IndexOf("."));
+
+                    //次のバインドキー
+                    bindKey = key.Substring(key.IndexOf(".") + 1);
+
+                    //今のキー
+                    key = node1;
+                }
+
+                var type = obj.GetType();
+
+                //インデックスアクセス
+                if (key.Contains("[") && key.Contains("]"))
+                {
+                    var p = type.GetProperty("Item");
+                    if (p != null && false == String.IsNullOrEmpty(bindKey))
+                    {
+                        var node2 = key.Replace("[", String.Empty).Replace("]", String.Empty);
+                        var idx = Int32.Parse(node2);
+                        var value = p.GetValue(obj, new object[] { idx });
+                        return value != null ? GetObjValue(value, bindKey) : null;
+                    }
+                }
+                else
+                {
+                    //プロパティアクセス
+                    var p = type.GetProperty(key);
+                    if (p != null)
+                    {
+                        if (false == String.IsNullOrEmpty(bindKey))
+                        {
+                            var value = p.GetValue(obj, null);
+                            return value != null ? GetObjValue(value, bindKey) : null;
+                        }
+                        else
+                        {
+                            return p.GetValue(obj, null);
+                        }
+                    }
+                }
+
+            }
+            catch { }
+
+            return null;
+        }
+
+
+        public void Execute(String path, ColInfSet cis, System.Collections.IEnumerator itr)
+        {
+            String xlCreatorFile = path;
+            if (File.Exists(xlCreatorFile))
+            {
+                File.Delete(xlCreatorFile);
+            }
+
+            ExcelCreator.XlsCreator xlCreator = new ExcelCreator.XlsCreator();
+
+            xlCreator.CreateBook(xlCreatorFile, 1, ExcelCreator.xlVersion.v2000);
+
+            //まずはヘッダ部分出力
+            int nRowStart = 1;
+            nRowStart = DoHeader(xlCreator, cis);
+
+            //次に書き込み
+            DoWork(xlCreator, cis, itr, nRowStart + 1);
+
+            xlCreator.CloseBook(true);
+        }
+
+        /// <summary>
+        /// headerの生成やな
+        /// </summary>
+        /// <param name="xlCreator"></param>
+        /// <param name="cis"></param>
+        private int DoHeader(ExcelCreator.XlsCreator xlCreator, ColInfSet cis)
+        {
+            //行のスタートオフセットを作る
+            int pagesetterRow = 0;
+
+            //ページセッターのみを黙々と書くゾーン
+            if (this.ViewHeader != null)
+            {
+                foreach (var xh in this.ViewHeader)
+                {
+                    try
+                    {
+                        //row,col一致する
+                        var rowcol = String.Empty;
+                        if (xh.Row > 0 && xh.Column > 0)
+                        {
+                            rowcol = ((Char)(Convert.ToInt32('A') + xh.Row - 1)).ToString() + xh.Column;
+                            var c = xlCreator.Cell(rowcol);
+                            if (c != null)
+                            {
+                                c.Value = xh.Value;
+
+                                //headerIndex用に使う
+                                if (pagesetterRow < xh.Row)
+                                {
+                                    pagesetterRow = xh.Row;
+                                }
+                            }
+                        }
+                    }
+                    catch { }
+                }
+
+                //ページセッターの処理
+                if (pagesetterRow > 0)
+                {
+                    pagesetterRow += 2;
+                }
+            }
+
+            //ヘッダーの実書き込み
+            if (pagesetterRow < 1)
+            {
+                pagesetterRow = 1;
+            }
+
+            //Headerの生成
+            {
+                int nLocal = 0;
+                foreach (ColInf ci in cis)
+                {
+                    var bookChar = String.Empty;
+                    if (nLocal < 26)
+                    {
+                        var temp = (Char)(nLocal++ + Convert.ToInt32('A'));
+                        bookChar = temp.ToString() + pagesetterRow.ToString();
+                    }
+                    else
+                    {
+                        var temp1 = (Char)(nLocal / 26 + Convert.ToInt32('A') - 1);
+                        var temp2 = (Char)(nLocal % 26 + Convert.ToInt32('A'));
+                        bookChar = temp1.ToString() + temp2.ToString() + pagesetterRow.ToString();
+                        nLocal++;
+                    }
+                    var c = xlCreator.Cell(bookChar);
+                    if (ci.ColWidth > 0)
+                    {
+                        c.ColWidth = ci.ColWidth;
+                    }
+                    c.Value = ci.Header;
+                    DoLine(c, ExcelCreator.xlLineStyle.xlContinuous);
+                }
+                return pagesetterRow;
+            }
+        }
+
+        private void DoLine(ExcelCreator.XlsCell xlCell, ExcelCreator.xlLineStyle xlLine)
+        {
+            xlCell.Attr.LineBottom = xlLine;
+            xlCell.Attr.LineLeft = xlLine;
+            xlCell.Attr.LineRight = xlLine;
+            xlCell.Attr.LineTop = xlLine;
+        }
+
+        private ExcelCreator.xlPosHorz GetPosHorz(FormatAlignment align)
+        {
+            switch (align)
+            {
+                case FormatAlignment.Center: return ExcelCreator.xlPosHorz.xlPosHorzCenter;
+                case FormatAlignment.Right: return ExcelCreator.xlPosHorz.xlPosHorzRight;
+                case FormatAlignment.Left: return ExcelCreator.xlPosHorz.xlPosHorzLeft;
+                default: return ExcelCreator.xlPosHorz.xlPosHorzGeneral;
+            }
+        }
+
+        private void DoWork(ExcelCreator.XlsCreator xlCreator, ColInfSet cis, System.Collections.IEnumerator itr, int rowStart)
+        {
+            int nRow = rowStart;
+            while (itr.MoveNext())
+            {
+                int nColumn = 0;
+                foreach (ColInf ci in cis)
+                {
+                    var xlChar = String.Empty;
+                    if (nColumn < 26)
+                    {
+                        var temp = (Char)(nColumn++ + Convert.ToInt32('A'));
+                        xlChar = temp.ToString() + nRow.ToString();
+                    }
+                    else
+                    {
+                        var temp1 = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
+                        var temp2 = (Char)(nColumn % 26 + Convert.ToInt32('A'));
+                        xlChar = temp1.ToString() + temp2.ToString() + nRow.ToString();
+                        nColumn++;
+                    }
+                    var c = xlCreator.Cell(xlChar);
+                    c.Attr.PosHorz = GetPosHorz(ci.Alignment);
+                    var val = GetObjValue(itr.Current, ci.KeyName);
+                    switch (ci.FormatLocal)
+                    {
+                        case FormatLocalType.Number:
+                            if (false == String.IsNullOrEmpty(ci.FormatDataStr))
+                            {
+                                c.Attr.Format = ci.FormatDataStr;
+                            }
+                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToInt32(val);
+                            break;
+
+                        case FormatLocalType.Number3Kugiri:
+                            c.Attr.Format = "#,###";
+                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToInt32(val);
+                            break;
+
+                        case FormatLocalType.Double:
+                            if (false == String.IsNullOrEmpty(ci.FormatDataStr))
+                            {
+                                c.Attr.Format = ci.FormatDataStr;
+                            }
+                            c.Value = Convert.ToDouble(val);
+                            break;
+
+                        case FormatLocalType.Date:
+                            if (val == null)
+                            {
+                                c.Value = ci.InitializeValue;
+                                break;
+                            }
+                            DateTime dtm = (DateTime)val;
+                            c.Value = dtm.ToString(ci.FormatDataStr);
+                            break;
+
+                        case FormatLocalType.String:
+                        default:
+                            if (false == String.IsNullOrEmpty(ci.FormatDataStr))
+                            {
+                                c.Attr.Format = ci.FormatDataStr;
+                            }
+                            c.Value = (val == null) ? String.Empty : val.ToString();
+                            break;
+                    }
+
+                    DoLine(c, ExcelCreator.xlLineStyle.xlContinuous);
+                }
+                //行を一つずらす
+                nRow++;
+            }
+        }
+    }
+}
