@@ -129,7 +129,7 @@ namespace TalbeRel
             // which using accepts and which reaches SaveBinaryStream as null.
             using (Stream reader = GetResourceStream(asmName, context))
             {
-                okFlag = Util.IO.FileUtility.SaveBinaryStream(reader, fileName);
+                okFlag = IO.FileUtility.SaveBinaryStream(reader, fileName);
             }
 
             return okFlag;

@@ -6,7 +6,7 @@ namespace JalsaLia.UI.Core.Controls
     /// <summary>
     /// Auto scroll Data grid
     /// </summary>
-    public class AutoScrollDataGrid : Microsoft.Windows.Controls.DataGrid
+    public class AutoScrollDataGrid : System.Windows.Controls.DataGrid
     {
         /// <summary>
         /// Default ctr

@@ -40,7 +40,7 @@ namespace JalsaLia.UI.Core.Controls
         }
 
         // Excel出力タイプ
-        public static readonly System.Windows.DependencyProperty ExportFormatProperty = System.Windows.DependencyProperty.RegisterAttached("ExportFormat", typeof(FormatLocalType), typeof(DataGridColumnAttribute), new System.Windows.PropertyMetadata(FormatLocalType.Default));
+        public static readonly System.Windows.DependencyProperty ExportFormatProperty = System.Windows.DependencyProperty.RegisterAttached("ExportFormat", typeof(FormatLocalType), typeof(DataGridColumnAttribute), new System.Windows.PropertyMetadata(FormatLocalType.Miteigi));
         public static FormatLocalType GetExportFormat(System.Windows.DependencyObject dpo) {
             return (FormatLocalType)dpo.GetValue(ExportFormatProperty);
         }
@@ -58,7 +58,7 @@ namespace JalsaLia.UI.Core.Controls
         }
 
         // Excel出力整列
-        public static readonly System.Windows.DependencyProperty ExportAlignmentProperty = System.Windows.DependencyProperty.RegisterAttached("ExportAlignment", typeof(FormatAlignment), typeof(DataGridColumnAttribute), new System.Windows.PropertyMetadata(FormatAlignment.Default));
+        public static readonly System.Windows.DependencyProperty ExportAlignmentProperty = System.Windows.DependencyProperty.RegisterAttached("ExportAlignment", typeof(FormatAlignment), typeof(DataGridColumnAttribute), new System.Windows.PropertyMetadata(FormatAlignment.Normal));
         public static FormatAlignment GetExportAlignment(System.Windows.DependencyObject dpo) {
             return (FormatAlignment)dpo.GetValue(ExportAlignmentProperty);
         }

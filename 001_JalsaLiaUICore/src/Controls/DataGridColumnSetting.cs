@@ -158,7 +158,7 @@ namespace JalsaLia.UI.Core.Controls
           IKVBag ccVals = value;
           if (String.IsNullOrEmpty(columnName))
           {
-            Log.Write(LogSeverity.Info, "列名がないため列定義を追加しませんでした");
+            Log.Write(LogSeverity.Information, "列名がないため列定義を追加しませんでした");
             continue;
           }
 
@@ -172,7 +172,7 @@ namespace JalsaLia.UI.Core.Controls
             else
             {
               displayIndex = System.Int32.MinValue.ToString();
-              Log.Write(LogSeverity.Warn, String.Format("列インデックスが定義ファイルに指定されていない:{0}", columnName + ".DisplayIndex"));
+              Log.Write(LogSeverity.Warning, String.Format("列インデックスが定義ファイルに指定されていない:{0}", columnName + ".DisplayIndex"));
             }
           }
 
@@ -182,21 +182,21 @@ namespace JalsaLia.UI.Core.Controls
           if (!System.Int32.TryParse(displayIndex, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.CurrentCulture, out idisplayIndex))
           {
             idisplayIndex = System.Int32.MinValue;
-            Log.Write(LogSeverity.Warn, String.Format("設定ファイルで指定された列インデックスが数値に変換できない:{0}", displayIndex));
+            Log.Write(LogSeverity.Warning, String.Format("設定ファイルで指定された列インデックスが数値に変換できない:{0}", displayIndex));
           }
 
           String displayName;
           if (!ccVals.GetValue(columnName + ".DisplayName", out displayName))
           {
             displayName = null;
-            Log.Write(LogSeverity.Warn, String.Format("列インデックスが定義ファイルに指定されていない:{0}", columnName + ".DisplayName"));
+            Log.Write(LogSeverity.Warning, String.Format("列インデックスが定義ファイルに指定されていない:{0}", columnName + ".DisplayName"));
           }
 
           String width;
           if (!ccVals.GetValue(columnName + ".Width", out width))
           {
             width = System.Double.MinValue.ToString();
-            Log.Write(LogSeverity.Warn, String.Format("列幅が定義ファイルに指定されていない:{0}", columnName + ".Width"));
+            Log.Write(LogSeverity.Warning, String.Format("列幅が定義ファイルに指定されていない:{0}", columnName + ".Width"));
           }
 
           Double dwidth;
@@ -205,14 +205,14 @@ namespace JalsaLia.UI.Core.Controls
           if (!System.Double.TryParse(width, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CurrentCulture, out dwidth))
           {
             dwidth = System.Double.MinValue;
-            Log.Write(LogSeverity.Warn, String.Format("設定ファイルで指定された列幅が数値に変換できない:{0}", width));
+            Log.Write(LogSeverity.Warning, String.Format("設定ファイルで指定された列幅が数値に変換できない:{0}", width));
           }
 
           String widthUnitStr = null;
           if (!ccVals.GetValue(columnName + ".WidthUnit", out widthUnitStr))
           {
             widthUnitStr = WidthUnit.UnDefined.ToString();
-            Log.Write(LogSeverity.Warn, String.Format("列幅種別が定義ファイルに指定されていない:{0}", columnName + ".WidthUnit"));
+            Log.Write(LogSeverity.Warning, String.Format("列幅種別が定義ファイルに指定されていない:{0}", columnName + ".WidthUnit"));
           }
 
           UI.Core.Controls.WidthUnit widthUnit = WidthUnit.UnDefined;
@@ -241,14 +241,14 @@ namespace JalsaLia.UI.Core.Controls
           else
           {
             widthUnit = WidthUnit.UnDefined;
-            Log.Write(LogSeverity.Warn, String.Format("設定ファイルで指定された列幅種別が変換できない:{0}", widthUnitStr));
+            Log.Write(LogSeverity.Warning, String.Format("設定ファイルで指定された列幅種別が変換できない:{0}", widthUnitStr));
           }
 
           String visibleStr;
           if (!ccVals.GetValue(columnName + ".Visible", out visibleStr))
           {
             visibleStr = TriState.UnDefined.ToString();
-            Log.Write(LogSeverity.Warn, String.Format("列表示状態が定義ファイルに指定されていない:{0}", columnName + ".Visible"));
+            Log.Write(LogSeverity.Warning, String.Format("列表示状態が定義ファイルに指定されていない:{0}", columnName + ".Visible"));
           }
 
           TriState visible = TriState.UnDefined;
@@ -269,7 +269,7 @@ namespace JalsaLia.UI.Core.Controls
           if (!ccVals.GetValue(columnName + ".SortOrder", out sortOrderStr))
           {
             sortOrderStr = SortOrder.UnDefined.ToString();
-            Log.Write(LogSeverity.Warn, String.Format("ソート順が定義ファイルに指定されていない:{0}", columnName + ".SortOrder"));
+            Log.Write(LogSeverity.Warning, String.Format("ソート順が定義ファイルに指定されていない:{0}", columnName + ".SortOrder"));
           }
 
           UI.Core.Controls.SortOrder sortOrder = UI.Core.Controls.SortOrder.UnDefined;
@@ -288,7 +288,7 @@ namespace JalsaLia.UI.Core.Controls
           else
           {
             sortOrder = UI.Core.Controls.SortOrder.UnDefined;
-            Log.Write(LogSeverity.Warn, String.Format("設定ファイルで指定されたソート順が真偽値に変換できない:{0}", sortOrderStr));
+            Log.Write(LogSeverity.Warning, String.Format("設定ファイルで指定されたソート順が真偽値に変換できない:{0}", sortOrderStr));
           }
 
           DataGridColumnSettingItem dgci = new DataGridColumnSettingItem();
@@ -303,7 +303,7 @@ namespace JalsaLia.UI.Core.Controls
           // If a key appears twice in the list, the first one wins.
           if (CurrentColumnSetting.ContainsKey(columnName))
           {
-            Log.Write(LogSeverity.Warn, String.Format("ColumnName:{0}が既存の列と重複するため列定義を追加しませんでした", columnName));
+            Log.Write(LogSeverity.Warning, String.Format("ColumnName:{0}が既存の列と重複するため列定義を追加しませんでした", columnName));
           }
           else
           {

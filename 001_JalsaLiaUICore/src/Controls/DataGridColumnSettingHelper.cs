@@ -4,9 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.ComponentModel;
-using Microsoft.Windows.Controls;
 using TalbeRel.Logging;
-using Microsoft.Windows.Controls.Primitives;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 namespace JalsaLia.UI.Core.Controls

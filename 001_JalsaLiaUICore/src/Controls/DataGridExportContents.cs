@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows;
 using TalbeRel.Excel;
-using Microsoft.Windows.Controls;
 using TalbeRel.Excel.Format;
 
 using System.IO;

@@ -1,4 +1,3 @@
-using Microsoft.Windows.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,8 +1,7 @@
 using System;
 using System.Text;
-using Microsoft.Windows.Controls;
 using System.Windows;
-using Microsoft.Windows.Controls.Primitives;
+using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -10,6 +9,7 @@ using System.Windows.Data;
 using System.Reflection;
 using System.Globalization;
 using System.Resources;
+using Calendar = System.Windows.Controls.Calendar;
 using TalbeRel;
 
 namespace JalsaLia.UI.Core.Controls {

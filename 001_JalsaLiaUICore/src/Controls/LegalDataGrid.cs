@@ -1,14 +1,11 @@
 using System;
 using System.Windows;
-using Microsoft.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using System.Windows;
 using System.Windows.Media;
-using Microsoft.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 namespace JalsaLia.UI.Core.Controls {

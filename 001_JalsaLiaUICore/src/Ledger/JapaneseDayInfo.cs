@@ -28,7 +28,7 @@ namespace JalsaLia.UI.Core.Ledger
         /// Era indexes this array directly with the JapaneseCalendar era number.
         /// </summary>
         private static string[] _eraName = {
-			string.Empty, "明治", "大正", "昭和", "平成" };
+			string.Empty, "明治", "大正", "昭和", "平成", "令和" };
 
         private static JapaneseCalendar _jc = new JapaneseCalendar();
         private static JapaneseLunisolarCalendar _jlc = new JapaneseLunisolarCalendar();
@@ -142,7 +142,7 @@ namespace JalsaLia.UI.Core.Ledger
         }
 
         /// <summary>
-        /// 該当日付の元号文字列（明治、大正、昭和、平成）を取得します。存在しない場合はstring.Empty
+        /// 該当日付の元号文字列（明治、大正、昭和、平成、令和）を取得します。存在しない場合はstring.Empty
         /// </summary>
         public string EraStr { get { return _eraName[this.Era]; } }
 

@@ -42,9 +42,9 @@ namespace JalsaLia.UI.Core.Tools
 
 			if (!string.IsNullOrEmpty(ctx.Password))
 			{
-				// A Plain value goes through SetPassword; any other type is taken as an already
+				// A PlainText value goes through SetPassword; any other type is taken as an already
 				// hashed value.
-				if (ctx.PasswordType == EnumPasswordType.Plain)
+				if (ctx.PasswordType == EnumPasswordType.PlainText)
 				{
 					auth.SetPassword(ctx.Password);
 				}
@@ -80,9 +80,9 @@ namespace JalsaLia.UI.Core.Tools
 
 			if (dlg.ShowDialog() == true)
 			{
-				// On OK, Plain returns the typed text. Other types pass it through auth and return
+				// On OK, PlainText returns the typed text. Other types pass it through auth and return
 				// HashedPassword, keeping the caller's password type.
-				if (result.PasswordType == EnumPasswordType.Plain)
+				if (result.PasswordType == EnumPasswordType.PlainText)
 				{
 					result.Password = vm.InputPassword;
 				}

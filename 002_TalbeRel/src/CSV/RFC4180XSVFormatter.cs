@@ -27,6 +27,9 @@ namespace TalbeRel.CSV
         }
         private string ValidateValue( string value )
         {
+			// RFC 4180: a field holding a comma, a double quote or a line break is quoted, inner quotes doubled.
+			if ( value != null && value.IndexOfAny( new char[] { ',', '"', '\r', '\n' } ) >= 0 )
+				return "\"" + value.Replace( "\"", "\"\"" ) + "\"";
 			return value;
         }
     }

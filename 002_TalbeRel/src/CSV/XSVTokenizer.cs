@@ -16,7 +16,7 @@ namespace TalbeRel.CSV
 		
 		// Fields
 		string mTokenValue = string.Empty;
-		XSVTokenType mTokenType = XSVTokenType.EndOfStream;
+		XSVTokenType mTokenType = XSVTokenType.Init;
 		bool mDisposed;
 		
 		/// <summary>

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using System.Windows;
-using System.Windows.Interop;
 
 using TalbeRel.Excel.Format;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using System.Windows;
-using System.Windows.Interop;
 
 using TalbeRel.Excel.Format;
 

@@ -32,5 +32,21 @@ namespace JalsaLia.UI.Core.Tools.Password
                     Password2.Focus();
             }
         }
+
+        // PasswordBox.Password はバインドできないので、入力した値をビューモデルに渡す
+        private void Password1_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordBaseVM;
+            if (vm != null)
+                vm.InputPassword = Password1.Password;
+        }
+
+        // パスワード表示中に TextBox で入力した値を、非表示に戻した PasswordBox に引き継ぐ
+        private void Password1_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordBaseVM;
+            if (vm != null && Password1.IsVisible && Password1.Password != (vm.InputPassword ?? string.Empty))
+                Password1.Password = vm.InputPassword ?? string.Empty;
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace JalsaLia.UI.Core.Tools.Password
         
         private bool _isShowPassword = false;
         private string _errorMessage = null;
-        private PasswordEditState _state = PasswordEditState.First;
+        private PasswordEditState _state = PasswordEditState.Init;
 
         public PasswordBaseVM()
         {
@@ -98,7 +98,7 @@ namespace JalsaLia.UI.Core.Tools.Password
             set
             {
                 // Any assignment, even null or empty, moves State to Retry, and State is never set
-                // back to First anywhere in this class.
+                // back to Init anywhere in this class.
                 _errorMessage = value;
                 this.State = PasswordEditState.Retry;
                 this.OnPropertyChanged("ErrorMessage");

@@ -32,5 +32,35 @@ namespace JalsaLia.UI.Core.Tools.Password
                     Password2.Focus();
             }
         }
+
+        // PasswordBox.Password はバインドできないので、入力した値をビューモデルに渡す
+        private void Password1_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordEditVM;
+            if (vm != null)
+                vm.OldPassword = Password1.Password;
+        }
+
+        private void Password2_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordEditVM;
+            if (vm != null)
+                vm.InputPassword = Password2.Password;
+        }
+
+        private void Password3_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordEditVM;
+            if (vm != null)
+                vm.ConfirmPassword = Password3.Password;
+        }
+
+        // パスワード表示中に TextBox で入力した古いパスワードを、非表示に戻した PasswordBox に引き継ぐ
+        private void Password1_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var vm = this.DataContext as PasswordEditVM;
+            if (vm != null && Password1.IsVisible && Password1.Password != (vm.OldPassword ?? string.Empty))
+                Password1.Password = vm.OldPassword ?? string.Empty;
+        }
     }
 }

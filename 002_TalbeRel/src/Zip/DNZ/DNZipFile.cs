@@ -4,7 +4,7 @@ using System.Text;
 using System.IO;
 using Ionic.Zip;
 using TalbeRel.IO;
-using Ionic.Zlib;
+using Ionic.Crc;
 
 namespace TalbeRel.Zip.DNZ
 {
@@ -52,7 +52,7 @@ namespace TalbeRel.Zip.DNZ
 			{
 				// Entry names stored without the Unicode flag are decoded with this encoding when
 				// the archive is read.
-				zf = ZipFile.Read(zipFileName, encoding);
+				zf = ZipFile.Read(zipFileName, new ReadOptions { Encoding = encoding });
 			}
 			else {
 				zf = ZipFile.Read(zipFileName);

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows;
 using JalsaLia.UI.InputSupport.NodeSelector;
-using JalsaLia.Model.MmrApiWrapper;
 using JalsaLia.UI.InputSupport.Style;
 using JalsaLia.UI.InputSupport.TextBoxSetting;
 using JalsaLia.Model.Style;

@@ -160,7 +160,7 @@ namespace JalsaLia.UI.ValnoTo
 
         public JalsaLia.UI.InputSupport.ITextBoxContext GetTextBoxSetting()
         {
-            ITextBoxContext tsc = new TextBoxContext();
+            ITextBoxContext tsc = new TextBoxSettingVM();
             TextBoxSettingView dlg = new TextBoxSettingView();
             dlg.DataContext = tsc;
             bool? result = dlg.ShowDialog();

@@ -61,9 +61,9 @@ namespace TalbeRel.Logging.Provider.TraceLogger
                     return TraceEventType.Information;
                 case LogSeverity.Warning:
                     return TraceEventType.Warning;
-                // Debug and any unmapped severity go out as Verbose, so they appear only when the
+                // Verbose and any unmapped severity go out as Verbose, so they appear only when the
                 // source switch admits Verbose.
-                case LogSeverity.Debug:
+                case LogSeverity.Verbose:
                 default:
                     return TraceEventType.Verbose;
             }

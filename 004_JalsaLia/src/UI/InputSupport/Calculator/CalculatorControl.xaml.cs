@@ -10,7 +10,6 @@ namespace JalsaLia.UI.InputSupport.Calculator
     {
         public CalculatorControl()
         {
-            // InitializeComponent loads the XAML layout; its grid holds no children.
             InitializeComponent();
         }
     }

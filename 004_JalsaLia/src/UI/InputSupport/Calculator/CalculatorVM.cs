@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using System.Windows.Controls;
-using JalsaLia.UI.Core.ViewModel;
 using JalsaLia.UI.Core.Util;
 using TalbeRel;
 using JalsaLia.Model.Style;
@@ -87,7 +86,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
                 }
                 // Shows the formatted Buffer, not Value, and falls back to the raw Value only when
                 // formatting fails.
-                if(StyleUtility.ApplySystemStyle(_domain, _buffer, _style, out result) == false){
+                if(StyleUtility.ApplySystemStyle(_domain, _buffer, _style, ref result) == false){
                     result = _value;
                 }
                 return result;
@@ -300,7 +299,10 @@ namespace JalsaLia.UI.InputSupport.Calculator
                         _flag = false;
                     }
                     num = CastUtility.ToDecimal(_buffer + text);
-                    Buffer = num.ToString();
+                    // After the point digits are appended as typed, since the Buffer setter's
+                    // format would drop a trailing zero (1.0 would become 1).
+                    if (_buffer.Contains(".")) { _buffer += text; OnPropertyChanged("Buffer"); }
+                    else Buffer = num.ToString();
                     break;
             }
         }

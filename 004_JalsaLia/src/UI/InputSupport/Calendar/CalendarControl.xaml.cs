@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using JalsaLia.UI.Core.ViewModel;
 using TalbeRel;
 
 namespace JalsaLia.UI.InputSupport.Calendar
@@ -13,7 +12,6 @@ namespace JalsaLia.UI.InputSupport.Calendar
     {
         public CalendarControl()
         {
-            // The XAML defines only an empty grid, so this control shows nothing of its own.
             InitializeComponent();
         }
     }

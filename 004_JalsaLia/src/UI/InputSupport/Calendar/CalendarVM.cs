@@ -102,7 +102,8 @@ namespace JalsaLia.UI.InputSupport.Calendar
             // E.g. a month starting on Wednesday (wd 3) begins the grid three days earlier, on the
             // previous Sunday.
             DateTime tpDate = fo.AddDays(-wd);
-            _dayList.Clear();
+            // A new list each rebuild, so a grid bound to DayList sees the change.
+            _dayList = new List<IDateInfo>();
 
             // 祝日取得
             var holidays = JalsaLia.Model.Calendar.HolidaySetting.GetHolidaySetting();
@@ -131,7 +132,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
             try
             {
                 //選択された時
-                if (Next.Util.StringUtility.IsEqual(e.PropertyName, "selected"))
+                if (TalbeRel.StringUtility.IsEqual(e.PropertyName, "selected"))
                 {
                     DateInfo info = sender as DateInfo;
                     if (info != null) SelectedDate = info.Date;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using JalsaLia.UI.Core.ViewModel;
 
 
 namespace JalsaLia.UI.InputSupport.Calendar

@@ -39,6 +39,8 @@ namespace JalsaLia.UI.InputSupport.Paragraph
             set
             {
                 _selectedItem = value;
+                // The chosen part's content is what the dialog returns on OK.
+                Text = (value as FileNode)?.Content;
                 OnPropertyChanged("SelectedItem");
             }
         }

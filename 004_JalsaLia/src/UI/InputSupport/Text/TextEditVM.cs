@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using System.Windows;
 using JalsaLia.UI.InputSupport.NodeSelector;
-using JalsaLia.Model.MmrApiWrapper;
 using JalsaLia.UI.InputSupport.Style;
 using JalsaLia.UI.InputSupport.TextBoxSetting;
 using JalsaLia.Model.Style;
@@ -9,7 +8,6 @@ using JalsaLia.UI.InputSupport.Paragraph;
 using Microsoft.Win32;
 using JalsaLia.Model;
 using JalsaLia.UI.Core.Util;
-using NCoreUtil;
 using TalbeRel;
 using System.Windows.Controls;
 using JalsaLia.UI.InputSupport.Text;

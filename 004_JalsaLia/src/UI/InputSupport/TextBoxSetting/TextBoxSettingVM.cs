@@ -1,5 +1,4 @@
 using System.Windows;
-using NCoreUtil;
 using JalsaLia.UI.Core.Util;
 
 namespace JalsaLia.UI.InputSupport.TextBoxSetting

@@ -187,7 +187,7 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
                 decimal res = 0;
                 // Formulas run in list order, and each result is visible to later formulas. If
                 // evaluation fails, the variable keeps its previous value.
-                if (ExprEvaluator.evalExpression(item.Value, val, ref res, ref expr)) val[item.Key] = res.ToString("G");
+                if (ExprEvaluator.evalExpression(item.Value, val, out res, out expr)) val[item.Key] = res.ToString("G");
             }
 
             // Writing values back raises Value changes, so recalculation is frozen until all

@@ -1,0 +1,27 @@
+using System.Windows;
+
+namespace JalsaLia.UI.InputSupport.Text
+{
+    /// <summary>
+    /// TextEditView.xaml の相互作用ロジック
+    /// </summary>
+    public partial class TextEditView : Window
+    {
+        public TextEditView()
+        {
+            InitializeComponent();
+        }
+
+        private void SubmitButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+    }
+}

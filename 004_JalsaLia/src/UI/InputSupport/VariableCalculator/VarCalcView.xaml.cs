@@ -1,0 +1,27 @@
+using System.Windows;
+
+namespace JalsaLia.UI.InputSupport.VariableCalculator
+{
+    /// <summary>
+    /// VarCalcView.xaml の相互作用ロジック
+    /// </summary>
+    public partial class VarCalcView : Window
+    {
+        public VarCalcView()
+        {
+            InitializeComponent();
+        }
+
+        private void SubmitButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+    }
+}

@@ -1,0 +1,227 @@
+// Stand-in for the commercial ExcelCreator component (not served by any registry).
+// It offers only the members that 002_TalbeRel's Excel/ExcelCreater.cs uses and writes a real
+// .xls file by handing on to NPOI's HSSFWorkbook.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+
+namespace ExcelCreator
+{
+    public enum xlVersion { v2000 }
+
+    public enum xlLineStyle { xlLineStyleNone, xlContinuous }
+
+    public enum xlPosHorz { xlPosHorzGeneral, xlPosHorzLeft, xlPosHorzCenter, xlPosHorzRight }
+
+    /// <summary>
+    /// A book being written; Cell addresses ("A1", "AB12") refer to its first sheet.
+    /// </summary>
+    public class XlsCreator
+    {
+        private string fileName;
+        private HSSFWorkbook book;
+        private readonly Dictionary<string, ICellStyle> styles = new Dictionary<string, ICellStyle>();
+
+        public void CreateBook(string fileName, int sheetCount, xlVersion version)
+        {
+            this.fileName = fileName;
+            book = new HSSFWorkbook();
+            for (int i = 1; i <= Math.Max(1, sheetCount); i++)
+            {
+                book.CreateSheet("Sheet" + i);
+            }
+            styles.Clear();
+        }
+
+        public XlsCell Cell(string address)
+        {
+            int col = 0, i = 0;
+            for (; i < address.Length && char.IsLetter(address[i]); i++)
+            {
+                col = col * 26 + (char.ToUpperInvariant(address[i]) - 'A' + 1);
+            }
+            int row = int.Parse(address.Substring(i));
+            ISheet sheet = book.GetSheetAt(0);
+            IRow r = sheet.GetRow(row - 1) ?? sheet.CreateRow(row - 1);
+            ICell c = r.GetCell(col - 1) ?? r.CreateCell(col - 1);
+            return new XlsCell(this, c);
+        }
+
+        public void CloseBook(bool save)
+        {
+            if (save)
+            {
+                using (var fs = new FileStream(fileName, FileMode.Create, FileAccess.Write))
+                {
+                    book.Write(fs);
+                }
+            }
+            book.Close();
+            book = null;
+        }
+
+        // Cells with the same lines, alignment and format share one style (.xls allows ~4000).
+        internal ICellStyle GetStyle(BorderStyle top, BorderStyle bottom, BorderStyle left, BorderStyle right,
+            HorizontalAlignment horz, string format)
+        {
+            string key = string.Join("|", top, bottom, left, right, horz, format);
+            ICellStyle style;
+            if (!styles.TryGetValue(key, out style))
+            {
+                style = book.CreateCellStyle();
+                style.BorderTop = top;
+                style.BorderBottom = bottom;
+                style.BorderLeft = left;
+                style.BorderRight = right;
+                style.Alignment = horz;
+                if (!string.IsNullOrEmpty(format))
+                {
+                    style.DataFormat = book.CreateDataFormat().GetFormat(format);
+                }
+                styles.Add(key, style);
+            }
+            return style;
+        }
+    }
+
+    public class XlsCell
+    {
+        private readonly XlsCreator owner;
+        private readonly ICell cell;
+
+        internal XlsCell(XlsCreator owner, ICell cell)
+        {
+            this.owner = owner;
+            this.cell = cell;
+            this.Attr = new XlsAttr(owner, cell);
+        }
+
+        public XlsAttr Attr { get; private set; }
+
+        public object Value
+        {
+            get
+            {
+                switch (cell.CellType)
+                {
+                    case CellType.Numeric: return cell.NumericCellValue;
+                    case CellType.Boolean: return cell.BooleanCellValue;
+                    case CellType.Blank: return null;
+                    default: return cell.StringCellValue;
+                }
+            }
+            set
+            {
+                if (value == null) cell.SetBlank();
+                else if (value is DateTime) cell.SetCellValue((DateTime)value);
+                else if (value is bool) cell.SetCellValue((bool)value);
+                else if (value is sbyte || value is byte || value is short || value is ushort || value is int
+                    || value is uint || value is long || value is ulong || value is float || value is double
+                    || value is decimal) cell.SetCellValue(Convert.ToDouble(value));
+                else cell.SetCellValue(value.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Column width in characters.
+        /// </summary>
+        public double ColWidth
+        {
+            get { return cell.Sheet.GetColumnWidth(cell.ColumnIndex) / 256.0; }
+            set { cell.Sheet.SetColumnWidth(cell.ColumnIndex, (int)(value * 256)); }
+        }
+    }
+
+    /// <summary>
+    /// Lines, horizontal position and number format of one cell.
+    /// </summary>
+    public class XlsAttr
+    {
+        private readonly XlsCreator owner;
+        private readonly ICell cell;
+
+        internal XlsAttr(XlsCreator owner, ICell cell)
+        {
+            this.owner = owner;
+            this.cell = cell;
+        }
+
+        public xlLineStyle LineTop
+        {
+            get { return ToLine(cell.CellStyle.BorderTop); }
+            set { Apply(ToBorder(value), null, null, null, null, null); }
+        }
+
+        public xlLineStyle LineBottom
+        {
+            get { return ToLine(cell.CellStyle.BorderBottom); }
+            set { Apply(null, ToBorder(value), null, null, null, null); }
+        }
+
+        public xlLineStyle LineLeft
+        {
+            get { return ToLine(cell.CellStyle.BorderLeft); }
+            set { Apply(null, null, ToBorder(value), null, null, null); }
+        }
+
+        public xlLineStyle LineRight
+        {
+            get { return ToLine(cell.CellStyle.BorderRight); }
+            set { Apply(null, null, null, ToBorder(value), null, null); }
+        }
+
+        public xlPosHorz PosHorz
+        {
+            get
+            {
+                switch (cell.CellStyle.Alignment)
+                {
+                    case HorizontalAlignment.Left: return xlPosHorz.xlPosHorzLeft;
+                    case HorizontalAlignment.Center: return xlPosHorz.xlPosHorzCenter;
+                    case HorizontalAlignment.Right: return xlPosHorz.xlPosHorzRight;
+                    default: return xlPosHorz.xlPosHorzGeneral;
+                }
+            }
+            set
+            {
+                HorizontalAlignment h;
+                switch (value)
+                {
+                    case xlPosHorz.xlPosHorzLeft: h = HorizontalAlignment.Left; break;
+                    case xlPosHorz.xlPosHorzCenter: h = HorizontalAlignment.Center; break;
+                    case xlPosHorz.xlPosHorzRight: h = HorizontalAlignment.Right; break;
+                    default: h = HorizontalAlignment.General; break;
+                }
+                Apply(null, null, null, null, h, null);
+            }
+        }
+
+        public string Format
+        {
+            get { return cell.CellStyle.GetDataFormatString(); }
+            set { Apply(null, null, null, null, null, value ?? string.Empty); }
+        }
+
+        private static xlLineStyle ToLine(BorderStyle b)
+        {
+            return b == BorderStyle.None ? xlLineStyle.xlLineStyleNone : xlLineStyle.xlContinuous;
+        }
+
+        private static BorderStyle ToBorder(xlLineStyle l)
+        {
+            return l == xlLineStyle.xlContinuous ? BorderStyle.Thin : BorderStyle.None;
+        }
+
+        // Keeps the cell's other settings and changes the given ones.
+        private void Apply(BorderStyle? top, BorderStyle? bottom, BorderStyle? left, BorderStyle? right,
+            HorizontalAlignment? horz, string format)
+        {
+            ICellStyle cur = cell.CellStyle;
+            string curFormat = cur.DataFormat == 0 ? string.Empty : cur.GetDataFormatString();
+            cell.CellStyle = owner.GetStyle(top ?? cur.BorderTop, bottom ?? cur.BorderBottom, left ?? cur.BorderLeft,
+                right ?? cur.BorderRight, horz ?? cur.Alignment, format ?? curFormat);
+        }
+    }
+}
