@@ -67,7 +67,7 @@ namespace JalsaLia.Tests.InputSupport
         public void StyleSettingSaveReachesStyleFactoryAndItsFile()
         {
             string path = Path.Combine(PluginEnv.BASE_PATH, "Style", "DefaultStyle.xml");
-            string before = File.Exists(path) ? File.ReadAllText(path) : null;
+            byte[] before = File.Exists(path) ? File.ReadAllBytes(path) : null;
             try
             {
                 // 実在しないドメインで試し、並行する他のテストの既定スタイルを変えない
@@ -81,7 +81,7 @@ namespace JalsaLia.Tests.InputSupport
             }
             finally
             {
-                if (before == null) File.Delete(path); else File.WriteAllText(path, before);
+                if (before == null) File.Delete(path); else File.WriteAllBytes(path, before);
             }
         }
 

@@ -68,7 +68,7 @@ namespace JalsaLia.UI.Core.Controls
 
                 if (set == null) return;
 
-                ExcelExportUtil.Create(FormatType.Csv, path, set, list.GetEnumerator());
+                ExcelExportUtil.Create(FormatType.CSV, path, set, list.GetEnumerator());
             }
             catch (Exception ex)
             {
