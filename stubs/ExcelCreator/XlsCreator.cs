@@ -88,12 +88,10 @@ namespace ExcelCreator
 
     public class XlsCell
     {
-        private readonly XlsCreator owner;
         private readonly ICell cell;
 
         internal XlsCell(XlsCreator owner, ICell cell)
         {
-            this.owner = owner;
             this.cell = cell;
             this.Attr = new XlsAttr(owner, cell);
         }
@@ -102,16 +100,6 @@ namespace ExcelCreator
 
         public object Value
         {
-            get
-            {
-                switch (cell.CellType)
-                {
-                    case CellType.Numeric: return cell.NumericCellValue;
-                    case CellType.Boolean: return cell.BooleanCellValue;
-                    case CellType.Blank: return null;
-                    default: return cell.StringCellValue;
-                }
-            }
             set
             {
                 if (value == null) cell.SetBlank();
@@ -129,7 +117,6 @@ namespace ExcelCreator
         /// </summary>
         public double ColWidth
         {
-            get { return cell.Sheet.GetColumnWidth(cell.ColumnIndex) / 256.0; }
             set { cell.Sheet.SetColumnWidth(cell.ColumnIndex, (int)(value * 256)); }
         }
     }
@@ -150,40 +137,26 @@ namespace ExcelCreator
 
         public xlLineStyle LineTop
         {
-            get { return ToLine(cell.CellStyle.BorderTop); }
             set { Apply(ToBorder(value), null, null, null, null, null); }
         }
 
         public xlLineStyle LineBottom
         {
-            get { return ToLine(cell.CellStyle.BorderBottom); }
             set { Apply(null, ToBorder(value), null, null, null, null); }
         }
 
         public xlLineStyle LineLeft
         {
-            get { return ToLine(cell.CellStyle.BorderLeft); }
             set { Apply(null, null, ToBorder(value), null, null, null); }
         }
 
         public xlLineStyle LineRight
         {
-            get { return ToLine(cell.CellStyle.BorderRight); }
             set { Apply(null, null, null, ToBorder(value), null, null); }
         }
 
         public xlPosHorz PosHorz
         {
-            get
-            {
-                switch (cell.CellStyle.Alignment)
-                {
-                    case HorizontalAlignment.Left: return xlPosHorz.xlPosHorzLeft;
-                    case HorizontalAlignment.Center: return xlPosHorz.xlPosHorzCenter;
-                    case HorizontalAlignment.Right: return xlPosHorz.xlPosHorzRight;
-                    default: return xlPosHorz.xlPosHorzGeneral;
-                }
-            }
             set
             {
                 HorizontalAlignment h;
@@ -200,13 +173,7 @@ namespace ExcelCreator
 
         public string Format
         {
-            get { return cell.CellStyle.GetDataFormatString(); }
             set { Apply(null, null, null, null, null, value ?? string.Empty); }
-        }
-
-        private static xlLineStyle ToLine(BorderStyle b)
-        {
-            return b == BorderStyle.None ? xlLineStyle.xlLineStyleNone : xlLineStyle.xlContinuous;
         }
 
         private static BorderStyle ToBorder(xlLineStyle l)
