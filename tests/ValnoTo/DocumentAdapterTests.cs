@@ -20,19 +20,19 @@ namespace JalsaLia.Tests.ValnoTo
             string dir = Path.Combine(Path.GetTempPath(), "valnoto-case-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "変数一覧.xml"),
-                "<変数一覧><item xName=\"裁判所\" xDomain=\"文字\">東京地方裁判所</item></変数一覧>", Encoding.UTF8);
+                "<container xName=\"変数一覧\"><item xName=\"裁判所\" xDomain=\"文字\">東京地方裁判所</item></container>", Encoding.UTF8);
             File.WriteAllText(Path.Combine(dir, "Index"),
                 "sheet1.xml=\"XMLFileName=sheet1.xml title=訴状\"\n", Encoding.GetEncoding(932));
             string party = "<container xName=\"{0}\" xDomain=\"当事者\"><item xName=\"氏名\" xDomain=\"氏名\">{1}</item>"
                 + "<item xName=\"郵便番号\" xDomain=\"郵便番号\">{2}</item><item xName=\"住所\" xDomain=\"住所\">{3}</item></container>";
-            File.WriteAllText(Path.Combine(dir, "sheet1.xml"), "<sheet>"
+            File.WriteAllText(Path.Combine(dir, "sheet1.xml"), "<container xName=\"訴状\">"
                 + "<item xName=\"提訴日\" xDomain=\"日付\">2026/04/01</item>"
                 + "<item xName=\"訴額\" xDomain=\"金額\">1234567</item>"
                 + string.Format(party, "原告", "山田太郎", "1000001", "東京都千代田区")
                 + "<list xName=\"被告一覧\" xDomain=\"当事者一覧\">"
                 + string.Format(party, "被告", "鈴木一郎", "5300001", "大阪市北区")
                 + string.Format(party, "被告", "佐藤花子", "4600001", "名古屋市中区")
-                + "</list></sheet>", Encoding.UTF8);
+                + "</list></container>", Encoding.UTF8);
             return dir;
         }
 
@@ -67,6 +67,16 @@ namespace JalsaLia.Tests.ValnoTo
             string value = "x";
             Assert.Equal(-1, new DocumentAdapter().GetValue(Doc, hensuu, ref value));
             Assert.Equal(string.Empty, value);
+        }
+
+        [Fact]
+        public void GetValueGivesMinusOneWhenTheIndexNamesAMissingSheet()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "valnoto-broken-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Index"), "missing.xml=\"XMLFileName=missing.xml\"\n", Encoding.GetEncoding(932));
+            string value = "x";
+            Assert.Equal(-1, new DocumentAdapter().GetValue(Path.Combine(dir, "訴状.docx"), "【提訴日】", ref value));
         }
 
         [Fact]

@@ -36,8 +36,8 @@ namespace JalsaLia.UI.ValnoTo
             }
             catch { }
 
-            // A source with neither a main node nor index entries counts as no document data.
-            if (this._ds.MainNode == null && this._ds.IndexMap.Count == 0)
+            // No source, or a source with neither a main node nor index entries, counts as no document data.
+            if (this._ds == null || (this._ds.MainNode == null && this._ds.IndexMap.Count == 0))
             {
                 return null;
             }

@@ -112,7 +112,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
             // Saturday.
             for (int i = 0; i < 42; i++)
             {
-                DateInfo di = new DateInfo(tpDate.AddDays(i));
+                DateInfo di = DateInfo.GetDayInfo(tpDate.AddDays(i)) as DateInfo ?? new DateInfo(tpDate.AddDays(i));
                 // New cells are created each rebuild; handlers on old cells stay attached until
                 // those cells are collected.
                 di.PropertyChanged += di_PropertyChanged;

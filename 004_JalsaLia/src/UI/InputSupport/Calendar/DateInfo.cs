@@ -28,8 +28,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
         }
 
         /// <summary>
-        /// Always returns null: the DateInfo built for a holiday is discarded, so callers cannot
-        /// rely on a result.
+        /// For a holiday in the table, a DateInfo titled with the holiday's name; otherwise null.
         /// </summary>
         public static IDateInfo GetDayInfo(DateTime date)
         {
@@ -39,6 +38,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
             {
                 DateInfo info = new DateInfo(date);
                 info.Title = _holidays[dtstring];
+                return info;
             }
             return null;
         }

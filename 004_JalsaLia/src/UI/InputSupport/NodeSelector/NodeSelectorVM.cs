@@ -171,12 +171,9 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
             //参照ドキュメントから
             if( null != ReferenceRoot )
             {
+                _valueString = string.Empty;
                 foreach( var item in ReferenceRoot.Children )
                 {
-                    // _valueString is cleared on every pass, so after the loop it holds only the
-                    // last child's value rather than a joined list.
-                    _valueString = string.Empty;
-
                     if( true == StyleUtility.EvalNodeStyle( item.Node, _style, ref val ) )
                     {
                         if( _valueString == string.Empty )
@@ -192,10 +189,9 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
             }
             else if( null != Root )
             {//一般ドキュメントから
+                _valueString = string.Empty;
                 foreach( var item in Root.Children )
                 {
-                    _valueString = string.Empty;
-
                     if( true == StyleUtility.EvalNodeStyle( item.Node, _style, ref val ) )
                     {
                         if( _valueString == string.Empty )
