@@ -94,6 +94,17 @@ namespace JalsaLia.Tests.TalbeRel
         }
 
         [Fact]
+        public void CsvExportOfAQuoteReadsBackAsOneField()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            ExcelExportUtil.Create(FormatType.CSV, path, Columns(), new[] { new Item { Name = "引用\"あり, カンマ" } }.GetEnumerator());
+            var rows = ReadAll(File.ReadAllText(path, System.Text.Encoding.GetEncoding(932)));
+            File.Delete(path);
+            Assert.Equal(4, rows[1].Length);
+            Assert.Equal("引用\"あり, カンマ", rows[1][0]);
+        }
+
+        [Fact]
         public void CreateExcelWritesXlsReadableByNpoi()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xls");

@@ -36,12 +36,12 @@ namespace JalsaLia.UI.Core.Controls {
             ResourceManager resourceManager;
 
             try {
-                // Finds the toolkit's internal SR class in the same assembly as DatePicker by
+                // Finds WPF's internal System.Windows.SR class in the same assembly as DatePicker by
                 // swapping the type name in its assembly-qualified name. If the type or its field
                 // is not found, nothing is hooked.
                 fwType = System.Type.GetType(
                 typeof(DatePicker).AssemblyQualifiedName.Replace(
-                ".DatePicker,", ".SR,"));
+                ".Controls.DatePicker,", ".SR,"));
 
                 fi = null;
                 if (fwType.Name == "SR") {
@@ -410,7 +410,7 @@ namespace JalsaLia.UI.Core.Controls {
         #region WatermarkPropertyConverter
         /// <summary>
         /// Returns empty text for the two watermark keys, so the text box shows no placeholder;
-        /// every other key comes from the toolkit's own table.
+        /// every other key comes from WPF's own table.
         /// </summary>
         private class ResourceManagerHooked : ResourceManager {
 

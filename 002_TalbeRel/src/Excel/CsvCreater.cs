@@ -96,7 +96,7 @@ namespace TalbeRel.Excel
                 {
                     s += ",";
                 }
-                s += "\"" + ci.Header+"\"";
+                s += "\"" + (ci.Header ?? string.Empty).Replace("\"", "\"\"")+"\"";
             }
 
             wr.Write(s+"\r\n");
@@ -114,7 +114,7 @@ namespace TalbeRel.Excel
                     {
                         s += ",";
                     }
-                    s += "\"" + GetStrValue(GetObjValue(itr.Current, ci.KeyName),ci) +"\"";
+                    s += "\"" + GetStrValue(GetObjValue(itr.Current, ci.KeyName),ci).Replace("\"", "\"\"") +"\"";
                 }
                 wr.Write(s + "\r\n");
             }
