@@ -3,11 +3,11 @@ using System.Xml;
 
 namespace TalbeRel
 {
-    /// <summary>
-    /// IKVBagのリスト
-    /// </summary>
-    public interface IKVBagList : IList<IKVBag>
-    {
-        void ToXml(XmlNode nd);
-    }
+	/// <summary>
+	/// IKVBagのリスト
+	/// </summary>
+	public interface IKVBagList : IList<IKVBag>
+	{
+		void ToXml(XmlNode nd);
+	}
 }

@@ -11,7 +11,7 @@ namespace ExcelCreator
 {
     public enum xlVersion { v2000 }
 
-    public enum xlLineStyle { xlLineStyleNone, xlContinuous }
+    public enum xlLineStyle { xlContinuous }
 
     public enum xlPosHorz { xlPosHorzGeneral, xlPosHorzLeft, xlPosHorzCenter, xlPosHorzRight }
 

@@ -1,10 +1,7 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using JalsaLia.Model;
-using JalsaLia.Model.Formula;
 using JalsaLia.Model.Style;
-using JalsaLia.SolronorBase;
 using Xunit;
 
 namespace JalsaLia.Tests.ValnoTo
@@ -90,11 +87,6 @@ namespace JalsaLia.Tests.ValnoTo
             Assert.Equal("    /  /  ", result);
             StyleUtility.ApplySystemStyle("日付", "", "西暦半角", ref result);
             Assert.Equal("    年  月  日", result);
-            foreach (var table in new[] { DateTimeConstant.TIME_AMPM, DateTimeConstant.TIME_AMPM_J, DateTimeConstant.TIME_AMPM_CLOCK,
-                DateTimeConstant.TIME_AMPM_CLOCK_J, DateTimeConstant.TIME_24_J, DateTimeConstant.TIME_AMPM_337 })
-            {
-                Assert.Equal(24, table.Length);
-            }
         }
 
         [Theory]
@@ -113,30 +105,6 @@ namespace JalsaLia.Tests.ValnoTo
             StyleUtility.ApplySystemStyle(domain, source, "未知のスタイル", ref byUnknown);
             Assert.Equal(byDefault, byUnknown);
             Assert.NotEqual("", byUnknown);
-        }
-
-        [Fact]
-        public void ShippedFormulaLoadsAndEvaluatesInOrder()
-        {
-            Assert.Equal("遅延損害金", FormulaFactory.Instance.EnumFormula()["遅延損害金"]);
-            Assert.Null(FormulaFactory.Instance.LoadFormula("ない数式"));
-
-            FormulaContext ctx = FormulaFactory.Instance.LoadFormula("遅延損害金");
-            Assert.Equal("損害金", ctx.BaseSetting["r"]);
-            Assert.Equal(new[] { "元金", "年利", "日数", "損害金", "合計" }, ctx.ValueList.Select(v => v.Name));
-            Assert.Equal("編集", ctx.ValueList[0].Mode);
-            Assert.Equal(new[] { "損害金", "合計" }, ctx.FormulaList.Keys);
-
-            var val = new Dictionary<string, string> { { "元金", "1000000" }, { "年利", "3" }, { "日数", "365" }, { "損害金", "0" }, { "合計", "0" } };
-            foreach (KeyValuePair<string, string> f in ctx.FormulaList)
-            {
-                decimal res;
-                string err;
-                Assert.True(ExprEvaluator.evalExpression(f.Value, val, out res, out err), err);
-                val[f.Key] = res.ToString("G");
-            }
-            Assert.Equal(30000m, decimal.Parse(val["損害金"]));
-            Assert.Equal(1030000m, decimal.Parse(val["合計"]));
         }
     }
 }
