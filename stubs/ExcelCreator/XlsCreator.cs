@@ -135,24 +135,25 @@ namespace ExcelCreator
             this.cell = cell;
         }
 
+        // xlContinuous, the only line style, is drawn as a thin border.
         public xlLineStyle LineTop
         {
-            set { Apply(ToBorder(value), null, null, null, null, null); }
+            set { Apply(BorderStyle.Thin, null, null, null, null, null); }
         }
 
         public xlLineStyle LineBottom
         {
-            set { Apply(null, ToBorder(value), null, null, null, null); }
+            set { Apply(null, BorderStyle.Thin, null, null, null, null); }
         }
 
         public xlLineStyle LineLeft
         {
-            set { Apply(null, null, ToBorder(value), null, null, null); }
+            set { Apply(null, null, BorderStyle.Thin, null, null, null); }
         }
 
         public xlLineStyle LineRight
         {
-            set { Apply(null, null, null, ToBorder(value), null, null); }
+            set { Apply(null, null, null, BorderStyle.Thin, null, null); }
         }
 
         public xlPosHorz PosHorz
@@ -174,11 +175,6 @@ namespace ExcelCreator
         public string Format
         {
             set { Apply(null, null, null, null, null, value ?? string.Empty); }
-        }
-
-        private static BorderStyle ToBorder(xlLineStyle l)
-        {
-            return l == xlLineStyle.xlContinuous ? BorderStyle.Thin : BorderStyle.None;
         }
 
         // Keeps the cell's other settings and changes the given ones.
