@@ -32,9 +32,9 @@ namespace JalsaLia.Tests.TalbeRel
 
             var outDir = Path.Combine(work, "x");
             Assert.Throws<ZipUtil.MyBadPasswordException>(() => ZipUtil.ExtractZipAll(zipPw, outDir));
-            var bad = ZipUtil.GetCreateParam932();
-            bad.Password = "wrong";
-            Assert.Throws<ZipUtil.MyBadPasswordException>(() => ZipUtil.ExtractZipAll(zipPw, outDir, bad));
+            // No password through the param overload: a wrong ZipCrypto password passes the
+            // library's one-byte check once in 256 archives and then fails as a CRC error instead.
+            Assert.Throws<ZipUtil.MyBadPasswordException>(() => ZipUtil.ExtractZipAll(zipPw, outDir, ZipUtil.GetCreateParam932()));
             ZipUtil.ExtractZipAll(zipPw, outDir, param);
             Assert.Equal("本文", File.ReadAllText(Path.Combine(outDir, "書類", "訴状.txt")));
             Directory.Delete(work, true);
