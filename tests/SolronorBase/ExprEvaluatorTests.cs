@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using JalsaLia.SolronorBase;
 using Xunit;
 
@@ -35,12 +37,28 @@ namespace JalsaLia.Tests.SolronorBase
             Assert.Equal(1.24m, Eval("rup(1.234, 2)"));
             Assert.Equal(10m, Eval("if(【金額】 > 500, 10, 20)", vars));
             Assert.Equal(20m, Eval("if(0, 【無い】, 20)", vars));
+            Assert.Equal(20m, Eval("if(0, if(【金額】, 【無い】, 1), 20)", vars));
             Assert.Equal(1m, Eval("strcmp(【名】, 'ABC')", vars));
             Assert.Equal(0m, Eval("strcmp(【名】, 'ABC', 1)", vars));
             decimal d;
             string err;
             Assert.True(ExprEvaluator.evalExpression("10 / 4", out d, out err));
             Assert.Equal(2.5m, d);
+        }
+
+        [Fact]
+        public void ReadsFractionsWhateverTheCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(2.5m, Eval("1.5 + 1"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace JalsaLia.SolronorBase.Eval
 {
     /// <summary>
@@ -29,9 +31,9 @@ namespace JalsaLia.SolronorBase.Eval
         {
             decimal dValue;
             var strNumeric = SolronorReaderAPI.getNumericConstantString<CSolronorEvalExpSimple>(this, ch);
-            // TryParse uses the current culture, so the decimal separator and exponent handling
-            // follow its settings.
-            if (!decimal.TryParse(strNumeric, out dValue))
+            // The reader only gives digits and "." as the decimal point, so the invariant culture is
+            // used whatever the machine's settings; an exponent still fails to parse.
+            if (!decimal.TryParse(strNumeric, NumberStyles.Number, CultureInfo.InvariantCulture, out dValue))
             {
                 var strMseErr = "文法エラー：";
                 strMseErr += strNumeric;

@@ -574,10 +574,10 @@ namespace JalsaLia.SolronorBase.Eval
         /// <returns></returns>
         private decimal exprEx(bool bEvalHensuu)
         {
-            // The previous mode is restored so nested if calls inside a skipped branch stay
-            // unevaluated.
+            // Inside a skipped branch nested if calls stay unevaluated whatever their condition;
+            // the previous mode is restored afterwards.
             bool bBackUp = m_bEvalHensuu;
-            m_bEvalHensuu = bEvalHensuu;
+            m_bEvalHensuu = bBackUp && bEvalHensuu;
             decimal dRes = expr();
             m_bEvalHensuu = bBackUp;
             return dRes;
