@@ -42,34 +42,35 @@ namespace Setup64
 
             // Any mode other than "x64" or "x86", including closing the menu, is treated as a
             // cancel and nothing is installed.
+            bool bOk;
             switch (win.Mode)
             {
                 // The three steps run in this order because registration looks for files under
-                // BASE_PATH\bin that only exist once the archive is extracted. Their bool results
-                // are ignored, so the success message shows even if a step fails.
+                // BASE_PATH\bin that only exist once the archive is extracted. All three run even
+                // if one fails; the message says installed only when every step succeeded.
                 case "x64":
                     // .NETコンポーネント配置
-                    copyComponent();
+                    bOk = copyComponent();
 
                     // .NETコンポーネント登録
-                    registComponent();
+                    bOk &= registComponent();
 
                     // プラグイン配置
-                    copyPlugin();
+                    bOk &= copyPlugin();
 
-                    MessageBox.Show("Mirosoft Office(64ビット) 用の書類作成プラグインをインストールしました",
+                    MessageBox.Show("Mirosoft Office(64ビット) 用の書類作成プラグイン" + (bOk ? "をインストールしました" : "のインストールに失敗しました"),
                         "確認",
                         MessageBoxButton.OK,
-                        MessageBoxImage.Asterisk);
+                        bOk ? MessageBoxImage.Asterisk : MessageBoxImage.Error);
                     break;
                 case "x86":
                     // プラグイン登録（本体添付）
-                    copyOriginalPlugin();
+                    bOk = copyOriginalPlugin();
 
-                    MessageBox.Show("Mirosoft Office(32ビット) 用の書類作成プラグインをインストールしました",
+                    MessageBox.Show("Mirosoft Office(32ビット) 用の書類作成プラグイン" + (bOk ? "をインストールしました" : "のインストールに失敗しました"),
                         "確認",
                         MessageBoxButton.OK,
-                        MessageBoxImage.Asterisk);
+                        bOk ? MessageBoxImage.Asterisk : MessageBoxImage.Error);
                     break;
 
                 default:
@@ -135,18 +136,14 @@ namespace Setup64
             try
             {
                 arg = String.Format(" /codebase \"{0}\"", asmPath);
-                // Process.Start returns as soon as the tool is launched; registration is not
-                // awaited and its exit code is never read, so success here only means the process
-                // started.
-                Process.Start(regPath, arg);
+                // Each tool is awaited and a non-zero exit code counts as a failed registration.
+                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); if (proc.ExitCode != 0) { return false; } }
                 string tlbName = Path.GetFileNameWithoutExtension(asmPath);
                 // The assembly path is not quoted in this argument, unlike the /codebase call, so
                 // it depends on BASE_PATH containing no spaces. The .tlb name comes from the DLL
                 // name, e.g. ValnoTo.dll gives ValnoTo.tlb.
                 arg = String.Format("{0} /tlb:\"{1}.tlb\"", asmPath, tlbName);
-                // Both RegAsm runs are started back to back without waiting, so they may run at
-                // the same time.
-                Process.Start(regPath, arg);
+                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); if (proc.ExitCode != 0) { return false; } }
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + asmPath);
@@ -158,23 +155,27 @@ namespace Setup64
             }
 
             // ＶＢ６アダプタのレジスト
+            // A failure in this step or the type library step makes the result false, but the
+            // other step still runs.
+            bool bRet = true;
             asmPath = Path.Combine(bin, VB_DLL_NAME);
             regPath = Path.Combine(bin, VB_REG_NAME);
             try
             {
-                // /s makes regsvr32 run silently, so any failure it reports is never seen by the
-                // user.
+                // /s makes regsvr32 run silently, so its failure is seen only through its exit
+                // code.
                 arg = String.Format(" /s {0}", asmPath);
-                Process.Start(regPath, arg);
+                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); bRet &= proc.ExitCode == 0; }
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + asmPath);
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                MessageBox.Show("");
+                MessageBox.Show("登録失敗:" + asmPath + "\n" + ex.Message);
+                bRet = false;
             }
             // 型ライブラリ登録
             var tlbPath = Path.Combine(bin, TLB_FILE_NAME);
@@ -182,18 +183,19 @@ namespace Setup64
             try
             {
                 arg = tlbPath;
-                Process.Start(regPath, arg);
+                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); bRet &= proc.ExitCode == 0; }
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + regPath);
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                MessageBox.Show("");
+                MessageBox.Show("登録失敗:" + tlbPath + "\n" + ex.Message);
+                bRet = false;
             }
             // プラグレジスト処理は別の場所
-            return true;
+            return bRet;
         }
         /// <summary>
         /// プラグインの配置
@@ -201,6 +203,7 @@ namespace Setup64
         /// <returns></returns>
         private static bool copyOriginalPlugin()
         {
+            bool bRet = true;
             try
             {
                 // ＶＢ本体の格納場所
@@ -214,7 +217,7 @@ namespace Setup64
                 if (File.Exists(sourcePath) == false){return false; }
 
                 string targetPath = Path.Combine(pluginPath, "word\\startup\\nagomi.dot");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -227,7 +230,7 @@ namespace Setup64
                 if (File.Exists(sourcePath) == false) { return false; }
 
                 targetPath = Path.Combine(pluginPath, "excel\\xlstart\\nagomi.xla");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -242,7 +245,7 @@ namespace Setup64
                 // This path is the same one copyPlugin writes to, so whichever mode runs last
                 // decides which Login.ini is in place.
                 targetPath = Path.Combine(getG2OrgFilesPath(), "Profile\\Module\\Staff\\Login.ini");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -254,7 +257,7 @@ namespace Setup64
                 return false;
             }
 
-            return true;
+            return bRet;
         }
         /// <summary>
         /// プラグインの配置（ＣＯＭプロキシ用）
@@ -262,6 +265,7 @@ namespace Setup64
         /// <returns></returns>
         private static bool copyPlugin()
         {
+            bool bRet = true;
             try
             {
                 // 提供プログラムのテンプレートの場所
@@ -273,7 +277,7 @@ namespace Setup64
                 if (File.Exists(sourcePath) == false) { return false; }
 
                 string targetPath = Path.Combine(getPluginPath(), "word\\startup\\nagomi.dot");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -281,13 +285,13 @@ namespace Setup64
                 }
 
                 // The same source file is also copied into OrgFiles\SysData\Plugin. This second
-                // copy goes ahead even if the first copyFile returned false, since that result is
-                // ignored.
+                // copy goes ahead even if the first copyFile returned false; that failure is still
+                // returned at the end.
                 string testPath = Path.Combine(orgFile, "nagomi.dot");
 
                 if (File.Exists(sourcePath) == false) { return false; }
 
-                copyFile(sourcePath, testPath);
+                bRet &= copyFile(sourcePath, testPath);
 
                 if (_verboseMode)
                 {
@@ -300,7 +304,7 @@ namespace Setup64
                 if (File.Exists(sourcePath) == false) { return false; }
 
                 targetPath = Path.Combine(getPluginPath(), "excel\\xlstart\\nagomi.xla");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -311,7 +315,7 @@ namespace Setup64
 
                 if (File.Exists(sourcePath) == false) { return false; }
 
-                copyFile(sourcePath, testPath);
+                bRet &= copyFile(sourcePath, testPath);
 
                 if (_verboseMode)
                 {
@@ -324,7 +328,7 @@ namespace Setup64
                 if (File.Exists(sourcePath) == false) { return false; }
 
                 targetPath = Path.Combine(getG2OrgFilesPath(), "Profile\\Module\\Staff\\Login.ini");
-                copyFile(sourcePath, targetPath);
+                bRet &= copyFile(sourcePath, targetPath);
 
                 if (_verboseMode)
                 {
@@ -336,7 +340,7 @@ namespace Setup64
                 return false;
             }
     
-            return true;
+            return bRet;
         }
 
         /// <summary>
