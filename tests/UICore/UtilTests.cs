@@ -65,5 +65,17 @@ namespace JalsaLia.Tests.UICore
             m.Send(b, "still");
             Assert.Equal("still", gotB);
         }
+
+        [Fact]
+        public void UIMessengerSendsDerivedMessageThroughBaseTypedVariable()
+        {
+            var m = new UIMessenger();
+            var a = new Sender();
+            Derived got = null;
+            m.Register<Derived>(a, o => got = o);
+            Base message = new Derived();
+            m.Send(a, message);
+            Assert.Same(message, got);
+        }
     }
 }

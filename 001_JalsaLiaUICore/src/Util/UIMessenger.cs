@@ -77,8 +77,10 @@ namespace JalsaLia.UI.Core.Util
 
             if (info == null) return;
 
+            // An action for a derived type, sent through a base-typed T, is not an Action<T>.
             Action<T> action = info.action as Action<T>;
-            action.Invoke(message);
+            if (action != null) action.Invoke(message);
+            else info.action.DynamicInvoke(message);
         }
 
         private class ActionInfo
