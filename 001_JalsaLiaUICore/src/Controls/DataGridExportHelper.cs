@@ -18,7 +18,14 @@ namespace JalsaLia.UI.Core.Controls
         /// </summary>
         public static DataGridExportContents GetExportContents(DependencyObject dpo)
         {
-            return (DataGridExportContents)dpo.GetValue(ExportContentsProperty);
+            // 未設定なら、その要素専用のインスタンスを作って設定する（TargetDataGridが設定される）
+            DataGridExportContents contents = (DataGridExportContents)dpo.GetValue(ExportContentsProperty);
+            if (contents == null)
+            {
+                contents = new DataGridExportContents();
+                SetExportContents(dpo, contents);
+            }
+            return contents;
         }
 
         /// <summary>
@@ -68,7 +75,7 @@ namespace JalsaLia.UI.Core.Controls
         /// </remarks>
         public static readonly DependencyProperty ExportContentsProperty =
             DependencyProperty.RegisterAttached("ExportContents", typeof(DataGridExportContents),
-            typeof(DataGridExportHelper), new PropertyMetadata(new DataGridExportContents(),
+            typeof(DataGridExportHelper), new PropertyMetadata(null,
             new PropertyChangedCallback(OnExportContentsChanged)));
 
         #endregion
