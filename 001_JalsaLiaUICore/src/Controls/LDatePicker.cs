@@ -356,7 +356,7 @@ namespace JalsaLia.UI.Core.Controls {
                 if (this.SelectedDate != null) {
                     CultureInfo culture = new CultureInfo("ja-JP", true);
                     culture.DateTimeFormat.Calendar = new JapaneseCalendar();
-                    if (this.Text != this.SelectedDate.Value.ToString(this.DateFormat, culture)) {
+                    if (this.Text != CreateWarekiText(this.SelectedDate.Value, culture)) {
                         this.Text = CreateWarekiText(this.SelectedDate.Value, culture);
                     }
                 }
