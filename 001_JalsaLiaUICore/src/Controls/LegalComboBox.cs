@@ -68,9 +68,12 @@ namespace JalsaLia.UI.Core.Controls
             if (newValue != null)
             {
                 // The default view is shared by every control bound to the same collection, so
-                // this filter also affects them.
+                // this filter also affects them. An item shows only while every attached filter
+                // accepts it.
                 var dView = System.Windows.Data.CollectionViewSource.GetDefaultView(newValue);
-                dView.Filter += IsValueOK;
+                FilterSet set = dView.Filter?.Target as FilterSet ?? new FilterSet { Filters = dView.Filter };
+                set.Filters += IsValueOK;
+                dView.Filter = set.Accept;
             }
 
             if (oldValue != null)
@@ -78,7 +81,12 @@ namespace JalsaLia.UI.Core.Controls
                 // Detach from the old collection so its shared view is no longer filtered by this
                 // control.
                 var dView = System.Windows.Data.CollectionViewSource.GetDefaultView(oldValue);
-                dView.Filter -= IsValueOK;
+                FilterSet set = dView.Filter?.Target as FilterSet;
+                if (set != null)
+                {
+                    set.Filters -= IsValueOK;
+                    dView.Filter = set.Accept;
+                }
             }
 
             base.OnItemsSourceChanged(oldValue, newValue);
@@ -101,7 +109,8 @@ namespace JalsaLia.UI.Core.Controls
                         // Kept so that a letter which would leave no item is dropped. For example,
                         // "SM" plus K stays "SM" if no visible item starts with "SMK".
                         string lastFilterValue = this.filterValue;
-                        this.filterValue += e.Key.ToString().ToUpper();
+                        // Digit keys are named D0 to D9, so only their digit is added.
+                        this.filterValue += e.Key <= Key.D9 ? ((int)(e.Key - Key.D0)).ToString() : e.Key.ToString().ToUpper();
                         //search now
                         bool found1 = false;
                         // Items is already narrowed by the current filter. The longer prefix can
@@ -157,6 +166,25 @@ namespace JalsaLia.UI.Core.Controls
             }
 
             base.OnPreviewKeyDown(e);
+        }
+
+        /// <summary>
+        /// The filters of every combobox sharing one view; a multicast predicate would return
+        /// only the last one's result.
+        /// </summary>
+        private class FilterSet
+        {
+            public Predicate<object> Filters;
+
+            public bool Accept(object value)
+            {
+                if (Filters == null) return true;
+                foreach (Predicate<object> filter in Filters.GetInvocationList())
+                {
+                    if (!filter(value)) return false;
+                }
+                return true;
+            }
         }
 
         private void RefreshFilter()
