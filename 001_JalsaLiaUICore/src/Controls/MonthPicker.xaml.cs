@@ -22,14 +22,15 @@ namespace JalsaLia.UI.Core.Controls
         public MonthPicker()
         {
             InitializeComponent();
+            // The change callback does not run for the default value, so the box is filled here.
+            MonthBox.Text = SelectedDate.Year.ToString() + "/" + SelectedDate.Month.ToString("00");
         }
 
         #region "MonthPicker客製屬性"
 
         /// <summary>
         /// SelectedDate binds two-way and starts at today. WPF does not raise the change callback
-        /// for the registered default, so the box stays empty until the first real change or lost
-        /// focus.
+        /// for the registered default, so the constructor fills the box with it.
         /// </summary>
         public static readonly DependencyProperty SelectedDateProperty =
                                DependencyProperty.Register("SelectedDate", typeof(DateTime),
