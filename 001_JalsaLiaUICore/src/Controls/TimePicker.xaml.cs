@@ -195,6 +195,8 @@ namespace JalsaLia.UI.Core.Controls
 
                 //下午
                 bool noon = false;
+                //上午
+                bool morning = false;
 
                 //去掉AM之前的文字
                 if (time.IndexOf("AM") >= 0)
@@ -202,6 +204,7 @@ namespace JalsaLia.UI.Core.Controls
                     // Everything up to and including the marker is discarded, so the marker has to
                     // come first: "PM 3:15" gives 15:15.
                     time = time.Substring(time.IndexOf("AM") + 2);
+                    morning = true;
                 }
                 //去掉PM之前的文字,設定為下午
                 if (time.IndexOf("PM") >= 0)
@@ -249,10 +252,14 @@ namespace JalsaLia.UI.Core.Controls
                     }
                 }
 
-                //代表下午,小時直接補上12
-                if (noon)
+                //代表下午,小時直接補上12 (PM 12 is noon, AM 12 is midnight)
+                if (noon && hour != 12)
                 {
                     hour += 12;
+                }
+                else if (morning && !noon && hour == 12)
+                {
+                    hour = 0;
                 }
 
                 //修正小時大於23則減去24小時
