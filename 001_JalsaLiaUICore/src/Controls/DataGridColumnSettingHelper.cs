@@ -260,9 +260,8 @@ namespace JalsaLia.UI.Core.Controls
 				{
 					colOrder++;
 
-					// Header must be non-null here; a null header would throw and abort collecting
-					// defaults for the whole grid.
-					string displayName = col.Header.ToString();	//表示名
+					// A column without a header (e.g. a checkbox column) records an empty name.
+					string displayName = col.Header == null ? string.Empty : col.Header.ToString();	//表示名
 					string sortKey = col.SortMemberPath;		//ソートキー
 					int displayIndex = col.DisplayIndex;		//インデックス
 					// For Auto or SizeToCells widths Value is only a nominal number, so the unit
