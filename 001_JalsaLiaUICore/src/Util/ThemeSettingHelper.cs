@@ -146,12 +146,15 @@ namespace JalsaLia.UI.Core.Util
                     using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"EUDC\932"))
                     {
                         fontNamIncludedEUDC.Add(fontName);
-                        string systemDefaultEUDCFont = (string)key.GetValue("SystemDefaultEUDCFont");
-                        if (String.Compare(systemDefaultEUDCFont, "EUDC.TTE", true) == 0)
+                        // With no key or no value only the theme's fonts are used. A bare file name,
+                        // like EUDC.TTE, lies in the Windows Fonts folder.
+                        string systemDefaultEUDCFont = key == null ? null : (string)key.GetValue("SystemDefaultEUDCFont");
+                        if (String.Compare(systemDefaultEUDCFont, "EUDC.TTE", true) == 0
+                            || (systemDefaultEUDCFont != null && Path.GetDirectoryName(systemDefaultEUDCFont) == string.Empty))
                         {
                             fontNamIncludedEUDC.Add(System.Environment.GetEnvironmentVariable("windir") + "//Fonts//#EUDC");
                         }
-                        else
+                        else if (systemDefaultEUDCFont != null)
                         {
                             string path = Path.GetDirectoryName(systemDefaultEUDCFont);
                             fontNamIncludedEUDC.Add(string.Format("file:///{0}", Path.Combine(path, "#EUDC").Replace(@"\", "//")));
