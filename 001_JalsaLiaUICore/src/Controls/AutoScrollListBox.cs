@@ -17,6 +17,8 @@ namespace JalsaLia.UI.Core.Controls
         {
             this.SelectionChanged += new SelectionChangedEventHandler(SelectionChangedHandler);
             this.Loaded += new RoutedEventHandler(LoadedHandler);
+            // A list loaded while hidden scrolls once it becomes visible (case 2 above).
+            this.IsVisibleChanged += delegate { LoadedHandler(this, null); };
         }
 
         private void LoadedHandler(object sender, RoutedEventArgs e)

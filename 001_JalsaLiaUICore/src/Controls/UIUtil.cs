@@ -83,7 +83,7 @@ namespace JalsaLia.UI.Core.Controls {
                     // Virtualized cells that are off screen have no container; scrolling the
                     // column into view creates it for one more try.
                     if (cell == null && column < grid.getColumnsCount()) {
-                        grid.ScrollIntoView(dataGridRow, grid.Columns[column]);
+                        grid.ScrollIntoView(dataGridRow, grid.ColumnFromDisplayIndex(column));
                         cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
 
                     }
@@ -94,9 +94,8 @@ namespace JalsaLia.UI.Core.Controls {
                         for (int n = 0; n < grid.getColumnsCount(); n++) {
                             cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(n);
                             if (cell == null) {
-                                // Scrolls to the requested column, not to column n, so the
-                                // fallback can still miss cells that stay virtualized.
-                                grid.ScrollIntoView(dataGridRow, grid.Columns[column]);
+                                // Scrolls to the column shown at the requested display index.
+                                grid.ScrollIntoView(dataGridRow, grid.ColumnFromDisplayIndex(column));
                                 cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(n);
 
                             }

@@ -86,11 +86,15 @@ namespace JalsaLia.UI.Core.Converter
         /// <returns>轉換後數值</returns>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Input that fails to convert, including null, returns 0.
+            // Null or blank input returns 0. Text that is not a number leaves the source unchanged.
             double rv = 0;
             try
             {
-                value.ToString();
+                string text = value.ToString();
+                if (text.Trim().Length > 0 && !double.TryParse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out rv))
+                {
+                    return Binding.DoNothing;
+                }
                 rv = CastUtility.ToDouble(value.ToString());
             }
             catch

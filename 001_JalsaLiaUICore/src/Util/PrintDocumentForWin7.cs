@@ -120,10 +120,10 @@ namespace JalsaLia.UI.Core.Util
 
         /// <summary>
         /// Runs XpsPrintDocument.exe from this assembly's folder. The quoted XPS path is the first
-        /// argument, and the quoted PrinterName is the second when one is set. If the XPS file is
-        /// missing, nothing runs, and any failure is swallowed.
+        /// argument, and the quoted PrinterName is the second when one is set. Returns false when
+        /// the XPS file is missing or the helper could not be run.
         /// </summary>
-        private void PrintXPSForWin7sp1(string xpsPath)
+        private bool PrintXPSForWin7sp1(string xpsPath)
         {
             try
             {
@@ -137,15 +137,19 @@ namespace JalsaLia.UI.Core.Util
                     {
                         arg += " \"" + _printerName + "\"";
                     }
-                    Process p = Process.Start(exepath, arg);
-                    // The wait is required because callers delete the XPS file as soon as this
-                    // returns.
-                    p.WaitForExit();
+                    using (Process p = Process.Start(exepath, arg))
+                    {
+                        // The wait is required because callers delete the XPS file as soon as this
+                        // returns.
+                        p.WaitForExit();
+                    }
+                    return true;
                 }
             }
             catch
             { 
             }
+            return false;
         }
 
         private string GetApplicationExePath()
@@ -214,17 +218,18 @@ namespace JalsaLia.UI.Core.Util
             }
             else
             {
-                LocalPrintServer ps = new LocalPrintServer();
-                PrintQueue pq = ps.DefaultPrintQueue;
-
-                PrintDocumentImageableArea area = null;
-
-                // This shows the system print dialog and returns null on cancel, in which case
-                // nothing is printed.
-                XpsDocumentWriter xpsdw = PrintQueue.CreateXpsDocumentWriter(ref area);
-                if (xpsdw != null)
+                using (LocalPrintServer ps = new LocalPrintServer())
+                using (PrintQueue pq = ps.DefaultPrintQueue)
                 {
-                    xpsdw.Write(doc);
+                    PrintDocumentImageableArea area = null;
+
+                    // This shows the system print dialog and returns null on cancel, in which case
+                    // nothing is printed.
+                    XpsDocumentWriter xpsdw = PrintQueue.CreateXpsDocumentWriter(ref area);
+                    if (xpsdw != null)
+                    {
+                        xpsdw.Write(doc);
+                    }
                 }
             }
         }
@@ -262,7 +267,7 @@ namespace JalsaLia.UI.Core.Util
                         paginator = new PD_DocumentPaginatorWrapper(paginator, printableSize, pageHeaderFooterMargin);
                     }
 
-                    // The dialog prints only when the helper path is not taken or threw. Any
+                    // The dialog prints only when the helper path is not taken or did not print. Any
                     // exception here shows a message box instead.
                     if (!PrintFlowDocumentForWin7(doc, printDialog.PrintQueue, paginator))
                     {
@@ -288,9 +293,10 @@ namespace JalsaLia.UI.Core.Util
         /// <returns></returns>
         public bool PrintFlowDocumentForWin7(FlowDocument doc , PrintQueue printQueue ,DocumentPaginator paginator)
         {
-            // Returns true once the helper path runs, even if the helper itself failed, because
-            // that failure is swallowed. Any exception while writing gives false, so the caller
+            // Returns true once the helper has printed, or the debug prompt declined it. A helper
+            // that could not run, or any exception before printing, gives false, so the caller
             // prints through the dialog instead.
+            bool printed = false;
             try
             {
                 if (IsWin7sp1)
@@ -315,14 +321,15 @@ namespace JalsaLia.UI.Core.Util
                     //印刷処理
                     if (IsDebug)
                     {
+                        printed = true;
                         if (MessageBox.Show("print?" + fPath, "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
-                            PrintXPSForWin7sp1(fPath);
+                            printed = PrintXPSForWin7sp1(fPath);
                         }
                     }
                     else
                     {
-                        PrintXPSForWin7sp1(fPath);
+                        printed = PrintXPSForWin7sp1(fPath);
                     }
                     //一時ファイルを削除
 
@@ -331,14 +338,15 @@ namespace JalsaLia.UI.Core.Util
                         File.Delete(fPath);
                     }
 
-                    return true;
+                    return printed;
                 }
             }
             catch
             { 
             }
 
-            return false;       
+            // A failed delete after printing still reports the print, so it is not repeated.
+            return printed;       
         }
 
 
