@@ -52,6 +52,33 @@ namespace JalsaLia.Tests.ValnoTo
             Assert.Equal("", kvb["f"]);
             Assert.Null(KVBagUtility.FromG2String(" \u3000"));
             Assert.Equal(2, KVBagListUtility.FromG2String("a=1\n\nb=2").Count);
+
+            // 行末の改行は値に入らず、次の行は別の項目になる
+            kvb = KVBagUtility.FromG2String("a=1\r\nb=\"x y\"\r\nc=3\r\n");
+            Assert.Equal(new[] { "a", "b", "c" }, kvb.Keys.ToArray());
+            Assert.Equal("1", kvb["a"]);
+            Assert.Equal("3", kvb["c"]);
+        }
+
+        [Fact]
+        public void NodeRenderingKeepsEarlierTextPastEmptyOrStylelessParts()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<r><item xName=\"a\">甲</item><item xName=\"b\"></item><item xName=\"c\">丙</item>"
+                + "<list><container xDomain=\"当事者\"><item xName=\"氏名\">甲</item></container>"
+                + "<container xDomain=\"未定義\"><item xName=\"氏名\">乙</item></container>"
+                + "<container xDomain=\"当事者\"><item xName=\"氏名\">丙</item></container></list></r>");
+            var items = doc.DocumentElement.ChildNodes.Cast<XmlNode>().ToList();
+
+            string result;
+            Assert.True(StyleUtility.EvalNodeCollection(items.Take(2).ToList(), "", out result));
+            Assert.Equal("甲", result);
+            Assert.True(StyleUtility.EvalNodeCollection(items.Take(3).ToList(), "", out result));
+            Assert.Equal("甲\n丙", result);
+
+            string list = null;
+            Assert.True(StyleUtility.EvalNodeStyle(items[3], "氏名のみ", ref list));
+            Assert.Equal("甲、丙", list);
         }
 
         [Theory]
@@ -67,6 +94,9 @@ namespace JalsaLia.Tests.ValnoTo
         [InlineData("番号", "ＡＢ１２", "半角", "AB12")]
         [InlineData("郵便番号", "1234567", "半角", "123-4567")]
         [InlineData("郵便番号", "123-4567", "5", "5")]
+        [InlineData("郵便番号", "１２３－４５６７", "半角", "123-4567")]
+        [InlineData("金額", "2200000000", "全角", "２２億")]
+        [InlineData("金額", "12345678901", "半角", "123億4567万8901")]
         [InlineData("文字", "そのまま", "全角", "そのまま")]
         public void ApplySystemStyleFormatsEachDomain(string domain, string source, string style, string expected)
         {

@@ -53,7 +53,7 @@ namespace JalsaLia.Model
                     throw new ArgumentNullException();
                 }
 
-                if (System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fileName)) == false)
+                if (string.IsNullOrEmpty(System.IO.Path.GetDirectoryName(fileName)) == false && System.IO.Directory.Exists(System.IO.Path.GetDirectoryName(fileName)) == false)
                 {
                     // 通らなかった時はディレクトリ自体作成する
                     System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
@@ -163,9 +163,9 @@ namespace JalsaLia.Model
             string v = string.Empty;
             bool qFlag = false;
             string m = @"key";
-            // This is a small state machine over key=value pairs separated by tab, space or
-            // full-width space. A double-quoted value may contain those separators. Example: a=1
-            // b="x y" gives a → "1" and b → "x y".
+            // This is a small state machine over key=value pairs separated by tab, space,
+            // full-width space or a line break. A double-quoted value may contain those separators.
+            // Example: a=1 b="x y" gives a → "1" and b → "x y".
             for (int i = 0; i < source.Length; i++)
             {
                 char c = source[i];
@@ -182,7 +182,7 @@ namespace JalsaLia.Model
                         }
 
                         // キー先頭の空白は読み飛ばす
-                        if ((c == '\t' || c == ' ' || c == '\u3000') && StringUtility.IsBlank(k))
+                        if ((c == '\t' || c == ' ' || c == '\u3000' || c == '\r' || c == '\n') && StringUtility.IsBlank(k))
                         {
                             continue;
                         }
@@ -196,6 +196,8 @@ namespace JalsaLia.Model
                             case '\t':
                             case ' ':
                             case '\u3000':
+                            case '\r':
+                            case '\n':
 
                                 // 全角空白に関しては、G2独自仕様
                                 if (qFlag == false)

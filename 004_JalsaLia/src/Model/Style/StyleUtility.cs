@@ -34,7 +34,7 @@ namespace JalsaLia.Model.Style
                     {
                         result += "\n" + itemStr;
                     }
-                    else
+                    else if (result == String.Empty)
                     {
                         result = itemStr;
                     }
@@ -163,7 +163,7 @@ namespace JalsaLia.Model.Style
                             }
                             else
                             {
-                                out_str = out_str + styleDef.RepeatChar + item_str;
+                                out_str = out_str + (styleDef == null ? string.Empty : styleDef.RepeatChar) + item_str;
                             }
                         }
                         break;
@@ -600,7 +600,7 @@ namespace JalsaLia.Model.Style
                     // fraction.
                     oku = (int)Math.Floor(dec / 100000000);
                     man = (int)Math.Floor(dec / 10000) % 10000;
-                    ichi = (int)(dec - (oku * 100000000) - (man * 10000));
+                    ichi = (int)(dec - (oku * 100000000m) - (man * 10000));
 
                     if (oku != 0)
                     {
@@ -639,7 +639,7 @@ namespace JalsaLia.Model.Style
                 case "半角":
                     oku = (int)Math.Floor(dec / 100000000);
                     man = (int)Math.Floor(dec / 10000) % 10000;
-                    ichi = (int)(dec - (oku * 100000000) - (man * 10000));
+                    ichi = (int)(dec - (oku * 100000000m) - (man * 10000));
 
                     if (oku != 0)
                     {
@@ -740,15 +740,15 @@ namespace JalsaLia.Model.Style
 
             if (tmp_source.Contains("-"))
             {
-                zip_left = StringUtility.LeftBefore(source, "-");
-                zip_Right = StringUtility.RightAfter(source, "-");
+                zip_left = StringUtility.LeftBefore(tmp_source, "-");
+                zip_Right = StringUtility.RightAfter(tmp_source, "-");
             }
-            else if (source.Length > 3)
+            else if (tmp_source.Length > 3)
             {
                 // Without a hyphen, the first three characters form the left part: "1234567" →
                 // "123" and "4567". Three or fewer characters stay whole on the left.
-                zip_left = source.Substring(0, 3);
-                zip_Right = source.Substring(3, source.Length - 3);
+                zip_left = tmp_source.Substring(0, 3);
+                zip_Right = tmp_source.Substring(3, tmp_source.Length - 3);
             }
 
             // Padding with spaces to 3 and 4 keeps the layout fixed: "12" → "12 -    ". It also
