@@ -77,6 +77,12 @@ namespace JalsaLia.Tests.ValnoTo
             File.WriteAllText(Path.Combine(dir, "Index"), "missing.xml=\"XMLFileName=missing.xml\"\n", Encoding.GetEncoding(932));
             string value = "x";
             Assert.Equal(-1, new DocumentAdapter().GetValue(Path.Combine(dir, "訴状.docx"), "【提訴日】", ref value));
+
+            // 先に別の文書を読んだアダプタでも、その文書の値を返さない
+            var adapter = new DocumentAdapter();
+            Assert.Equal(0, adapter.GetValue(Doc, "【提訴日】", ref value));
+            Assert.Equal(-1, adapter.GetValue(Path.Combine(dir, "訴状.docx"), "【提訴日】", ref value));
+            Assert.Equal(string.Empty, value);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace JalsaLia.UI.ValnoTo
 
         /// <summary>
         /// The data source is cached per key, and keys are compared case-insensitively. A
-        /// constructor failure is swallowed and the earlier source stays.
+        /// constructor failure is swallowed and leaves no source, not the earlier one.
         /// </summary>
         private IDocumentDataSource getDocumentData(string keyString)
         {
@@ -34,7 +34,7 @@ namespace JalsaLia.UI.ValnoTo
                     this._ds = new DocumentDataSource(keyString);
                 }
             }
-            catch { }
+            catch { this._ds = null; }
 
             // No source, or a source with neither a main node nor index entries, counts as no document data.
             if (this._ds == null || (this._ds.MainNode == null && this._ds.IndexMap.Count == 0))
