@@ -113,6 +113,26 @@ namespace JalsaLia.Tests.InputSupport
         }
 
         [Fact]
+        public void VarCalcRestylingFormatsTheRawResultAgain()
+        {
+            // 千単位に縮める書式でも、出力スタイルを選び直すたびに縮まない
+            var vm = new VarCalcVM();
+            FormulaContext ctx = FormulaFactory.Instance.LoadFormula("遅延損害金");
+            ctx.BaseSetting.SetValue("format", "#,##0,");
+            typeof(VarCalcVM).GetField("_ctx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, ctx);
+            typeof(VarCalcVM).GetMethod("onSetupVM", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, null);
+
+            var values = vm.ValueList.ToDictionary(v => v.Name);
+            values["元金"].Value = "1000000";
+            values["年利"].Value = "3";
+            values["日数"].Value = "73";
+            vm.Style = "半角カンマ";
+            Assert.Equal("6", vm.Result);
+            vm.Style = "半角カンマ";
+            Assert.Equal("6", vm.Result);
+        }
+
+        [Fact]
         public void ParagraphTreeListsPartsAndSelectionGivesContent()
         {
             var vm = new ParagraphSelectorVM();

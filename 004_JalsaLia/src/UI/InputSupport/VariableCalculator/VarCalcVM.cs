@@ -219,6 +219,7 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
         {
             // The unformatted value is the fallback if either styling step fails.
             this._result = this._resultValue;
+            string resultValue = this._resultValue;
 
             // Formualデータのスタイル適用
             try
@@ -229,9 +230,9 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
                 // separators, so 1234 becomes "1,234".
                 if (StringUtility.IsBlank(hensuuStyle)) hensuuStyle = "#,##0";
                 decimal dec = CastUtility.ToDecimal(this._result);
-                // This overwrites the raw result with the formatted text, and the user style below
-                // is applied to that text.
-                this._resultValue = dec.ToString(hensuuStyle);
+                // The user style below is applied to the formatted text; the raw result is kept,
+                // so a later restyling formats it afresh.
+                resultValue = dec.ToString(hensuuStyle);
             }
             catch { }
 
@@ -240,7 +241,7 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
             {
                 string result = string.Empty;
                 // If this fails, Result stays the unformatted value.
-                if (StyleUtility.ApplySystemStyle("金額", this._resultValue, this._style, ref result))
+                if (StyleUtility.ApplySystemStyle("金額", resultValue, this._style, ref result))
                 {
                     this._result = result;
                 }
