@@ -73,20 +73,20 @@ namespace JalsaLia.UI.InputSupport.Calculator
             get {
                 string result = string.Empty;
                 string domain = _domain;
-                // Domains other than 数値 and 金額 are formatted as 数値. This overwrites _domain
-                // itself, so Domain reads 数値 afterwards.
+                // Domains other than 数値 and 金額 are formatted as 数値; _domain itself is left
+                // as it was.
                 switch (domain)
                 {
                 case "数値":
                 case "金額":
                     break;
                 default:
-                    _domain = "数値";
+                    domain = "数値";
                     break;
                 }
                 // Shows the formatted Buffer, not Value, and falls back to the raw Value only when
                 // formatting fails.
-                if(StyleUtility.ApplySystemStyle(_domain, _buffer, _style, ref result) == false){
+                if(StyleUtility.ApplySystemStyle(domain, _buffer, _style, ref result) == false){
                     result = _value;
                 }
                 return result;
@@ -226,7 +226,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     // Backspace drops the last integer digit, so 1234 becomes 123. Any fraction is
                     // lost too, so 12.34 becomes 1.
                     num = CastUtility.ToDecimal(_buffer) / 10;
-                    Buffer = Math.Floor(num).ToString();
+                    Buffer = Math.Truncate(num).ToString();
                     break;
                 case "－":
                 case "＋":
@@ -249,7 +249,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
                             onExecCalculate(null);
                             _flag = true;
                         }
-                        _operator = text;
+                        Operator = text;
                     }
                     break;
                 case "％":
@@ -272,6 +272,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     if (_buffer.Contains(".") == false)
                     {
                         _buffer += ".";
+                        OnPropertyChanged("Buffer");
                     }
                     break;
                 case "+/-":
@@ -478,8 +479,8 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     Operator = "";
                     break;
                 case "÷":
-                    // An entry that reads as zero makes decimal division throw
-                    // DivideByZeroException.
+                    // An entry that reads as zero is not divided by: the division stays pending.
+                    if (CastUtility.ToDecimal(_buffer) == 0) break;
                     num = CastUtility.ToDecimal(_value) / CastUtility.ToDecimal(_buffer);
                     Buffer = num.ToString();
                     Value = num.ToString();

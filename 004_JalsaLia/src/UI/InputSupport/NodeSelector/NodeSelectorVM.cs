@@ -92,6 +92,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
         private void setupSpecificNode()
         {
             //書面の方
+            _ndRoot = null;
             System.Collections.Generic.IList<XmlNode> nodes = HensuuUtility.EnumNode( _hensuu, _ds.MainNode );
 
             if( null != nodes && 0 < nodes.Count )
@@ -126,6 +127,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
             OnPropertyChanged( "Root" );
 
             //参照ドキュメントの方
+            _refRoot = null;
             nodes = HensuuUtility.EnumNode( _hensuu, _ds.ReferenceNode );
 
             if( null != nodes && 0 < nodes.Count )
@@ -460,7 +462,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
         {
             // Rebuilds both trees only when a sheet was actually chosen, then switches to the
             // reference side and refreshes every bound value.
-            if( _ds.SelectSheet() )
+            if( null != _ds && _ds.SelectSheet() )
             {
                 setupVM();
                 IsReferenceSelected = true;

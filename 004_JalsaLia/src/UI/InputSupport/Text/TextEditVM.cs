@@ -89,11 +89,11 @@ namespace JalsaLia.UI.InputSupport.Text
             IAPIStringResult result = CallExternalWindow(key);
             if( result == null )
                 return;
-            // Text is replaced only on success, so a cancelled or failed dialog keeps what the
-            // user has already typed.
+            // The result is added after what the user has already typed, and only on success, so
+            // a cancelled or failed dialog leaves Text as it was.
             if (result.Succeeded)
             {
-                this.Text = result.Result;
+                this.Text += result.Result;
             }
         }
 

@@ -211,11 +211,15 @@ namespace JalsaLia.UI.InputSupport.Time
             {
                 // Out-of-range values are ignored without notice, so the previous hour stays.
                 if (value < 0 || 24 <= value) return;
-                // Hours of 12 and above force the afternoon category. Lower hours leave the
-                // category unchanged.
+                // Hours of 12 and above force the afternoon category, and lower hours move an
+                // afternoon category back to morning.
                 if (12 <= value)
                 {
                     this._timeCategory = "午後";
+                }
+                else if (this._timeCategory == "午後")
+                {
+                    this._timeCategory = "午前";
                 }
                 this._hour = value;
 
