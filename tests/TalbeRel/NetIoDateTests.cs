@@ -124,6 +124,31 @@ namespace JalsaLia.Tests.TalbeRel
         }
 
         [Fact]
+        public void FilePathHashesLikeEqualsAndIoUtilsTakeSiblingsAndBareNames()
+        {
+            var dir = NewDir();
+            var paths = new HashSet<FilePath> { new FilePath(dir, "a.txt"), new FilePath(Path.Combine(dir, "sub", "..", "A.TXT")) };
+            Assert.Single(paths);
+
+            File.WriteAllText(Path.Combine(dir, "f.txt"), "x");
+            IOUtils.CopyDirectory(dir, dir + "-copy");
+            Assert.Equal("x", File.ReadAllText(Path.Combine(dir + "-copy", "f.txt")));
+
+            var cwd = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                using (var s = IOUtils.GetOutputStream("g.bin")) s.WriteByte(1);
+                using (var s = IOUtils.OpenTransactStream("t.bin", IOUtils.TransactStreamMode.Append)) s.WriteByte(2);
+            }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(dir, "g.bin")));
+            Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(Path.Combine(dir, "t.bin")));
+            Directory.Delete(dir + "-copy", true);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void DateHelpersConvertFieldsAndWareki()
         {
             var dt = new DateTime(2019, 5, 1, 13, 4, 5);

@@ -11,9 +11,10 @@ namespace TalbeRel.IO
     public class FilePath : IEquatable<FilePath>
     {
         /// <summary>
-        /// Stored as given, apart from one trailing backslash stripped by the string constructor;
-        /// relative paths resolve against the current directory each time AbsoluteFile is read, so
-        /// a later change of current directory changes what this instance points at.
+        /// Stored as given, apart from one trailing backslash (not a drive root's) stripped by the
+        /// string constructor; relative paths resolve against the current directory each time
+        /// AbsoluteFile is read, so a later change of current directory changes what this instance
+        /// points at.
         /// </summary>
         private string mPath;
 
@@ -158,12 +159,12 @@ namespace TalbeRel.IO
         public FilePath(string pathname)
         {
             // Only one trailing backslash is removed, so "C:\dir\\" keeps one backslash; a bare
-            // drive root such as "C:\" becomes "C:", which Path.GetFullPath treats as the current
+            // drive root such as "C:\" keeps its backslash, since "C:" would mean the current
             // directory on that drive.
             if (pathname == null) throw new ArgumentNullException();
 
-            // \で終わる場合は取り除く。
-            if (pathname.EndsWith("\\"))
+            // \で終わる場合は取り除く。（ドライブのルートは除く）
+            if (pathname.EndsWith("\\") && !pathname.EndsWith(":\\"))
             {
                 mPath = pathname.Substring(0, pathname.Length - 1);
             }
@@ -242,10 +243,19 @@ namespace TalbeRel.IO
             if (other == null) return false;
 
             // Compares full paths ignoring case, so "a.txt" and "C:\cur\A.TXT" are equal when the
-            // current directory is C:\cur; GetHashCode is not overridden, so hashing collections
-            // will not group equal paths.
+            // current directory is C:\cur; GetHashCode hashes the same way, so hashing collections
+            // group equal paths.
             return AbsoluteFile.Equals(other.AbsoluteFile,
                 StringComparison.OrdinalIgnoreCase); //大文字小文字同一視
+        }
+
+        /// <summary>
+        /// Equalsと同じく、絶対パスを大文字小文字同一視でハッシュする。
+        /// </summary>
+        /// <returns></returns>
+        public override int GetHashCode()
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(AbsoluteFile);
         }
 
         /// <summary>

@@ -33,10 +33,10 @@ namespace TalbeRel.IO {
         /// oÍ¼LX[strÈÇ¾ß±ÌÂÌã¼[h
         /// </summary>
         public static System.IO.Stream GetOutputStream(string filePath) {
-            // Missing parent folders are made first; FileMode.Create then truncates any existing
-            // file.
+            // Missing parent folders are made first (a bare file name has none); FileMode.Create
+            // then truncates any existing file.
             string path = Path.GetDirectoryName(filePath);
-            if (!Directory.Exists(path)) {
+            if (!string.IsNullOrEmpty(path) && !Directory.Exists(path)) {
                 Directory.CreateDirectory(path);
             }
             return new FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write);
@@ -48,9 +48,11 @@ namespace TalbeRel.IO {
         public static void CopyDirectory(string fromDir, string toDir) {
 
             // storagePath PathBase ÍûüÊö¶Ä¹È¢Ù£Iltl
-            if (toDir.StartsWith(fromDir)) {
+            string sep = Path.DirectorySeparatorChar.ToString();
+            if ((toDir.TrimEnd(Path.DirectorySeparatorChar) + sep).StartsWith(fromDir.TrimEnd(Path.DirectorySeparatorChar) + sep)) {
                 // A destination inside the source would be copied into itself again at every
-                // recursion level, so it is refused before anything is written.
+                // recursion level, so it is refused before anything is written. Both end in a
+                // separator, so a sibling whose name merely starts with the source's is not refused.
                 throw new Exception(string.Format("コピー元({0})とコピー先({1})がネストしているのでコピーできません", fromDir, toDir) );
             }
             if (!Directory.Exists(toDir)) {
@@ -142,10 +144,11 @@ namespace TalbeRel.IO {
             FileShare fshr = System.IO.FileShare.Read;
 
             // InputOnly reads with shared read access and never creates folders; every other mode
-            // creates missing parent folders and locks the file exclusively.
+            // creates missing parent folders (a bare file name has none) and locks the file
+            // exclusively.
             if (mode != TransactStreamMode.InputOnly) {
                 string dir = Path.GetDirectoryName(path);
-                if (!Directory.Exists(dir)) {
+                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) {
                     Directory.CreateDirectory(dir);
                 }
                 switch (mode) {
@@ -177,14 +180,14 @@ namespace TalbeRel.IO {
                     FileStream fs = new FileStream(path, fmode, facc, fshr);
                     return fs;
                 } catch (IOException e) {
-                    // Only this one HRESULT is retried, every 10 ms while the Minutes part of the
-                    // elapsed time is below wait; any other IOException, or this one after that,
+                    // Only this one HRESULT is retried, every 10 ms while the elapsed time in
+                    // minutes is below wait; any other IOException, or this one after that,
                     // is rethrown with its stack intact.
                     int errcode = Marshal.GetHRForException(e);
                     if ( errcode == -2147024864 /*ú­ã¼b¼Ì¢Ì¶¼®¬¦·éJÜÍÏ®³êÄÜ·*/) {
                         DateTime now = DateTime.Now;
                         TimeSpan ts = now - start;
-                        if (ts.Minutes < wait) {
+                        if (ts.TotalMinutes < wait) {
                             Thread.Sleep(10);
                             retry = true;
                         }
