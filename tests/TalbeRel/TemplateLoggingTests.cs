@@ -16,7 +16,7 @@ namespace JalsaLia.Tests.TalbeRel
             public readonly Dictionary<string, string> Values = new Dictionary<string, string>();
             public readonly List<string> Asked = new List<string>();
             public string GetStringValue(string expr) { Asked.Add(expr); string v; return Values.TryGetValue(expr, out v) ? v : null; }
-            public long GetCollectionCount(string expr) { Asked.Add("#" + expr); return expr == "当事者〈数〉" ? 2 : 0; }
+            public long GetCollectionCount(string expr) { Asked.Add("#" + expr); return expr.Contains("当事者〈数〉") ? 2 : 0; }
             public ITEDataEnumCtx GetEnumCtx(string expr) { return null; }
         }
 
@@ -32,6 +32,35 @@ namespace JalsaLia.Tests.TalbeRel
             Assert.Equal("件:損害&lt;賠償&gt;/[甲][乙]/.", p.ToString());
             Assert.Contains("#当事者〈数〉", ds.Asked);
             Assert.Throws<ArgumentNullException>(() => new GenTextMergeProcessor("x", null));
+        }
+
+        [Theory]
+        [InlineData("【事件名】/《｛【当事者〈数〉】｝[【当事者・氏名】【当事者代理人】]》", "【原告】/[甲代][乙代]")]
+        [InlineData("《｛【 事件〈１〉・当事者〈数〉】｝[【事件〈１〉・当事者・氏名】]》", "[甲][乙]")]
+        [InlineData("《｛【事件『略』〈１〉・当事者〈数〉】｝[【事件〈１〉『略』・当事者・氏名】]》", "[甲][乙]")]
+        [InlineData("《｛【当事者〈数〉『略』】｝[【当事者『略』・氏名】]》", "[甲][乙]")]
+        [InlineData("《｛【当事者〈数〉・】｝x》", "xx")]
+        [InlineData("《｛【当事者〈数〉】｝[【当事者・氏名】]/【件】", "《｛【当事者〈数〉】｝[]/K")]
+        [InlineData("《｛【当事者〈数〉】[a]》", "《｛【当事者〈数〉】[a]》")]
+        [InlineData("《｛【当事者〈数〉】[a]》《｛【当事者〈数〉】｝b》", "《｛【当事者〈数〉】[a]》bb")]
+        public void MergeParsesLoopHeadsAndEnds(string doc, string expected)
+        {
+            var ds = new DataSource();
+            ds.Values["事件名"] = "【原告】";
+            ds.Values["原告"] = "X";
+            ds.Values["件"] = "K";
+            ds.Values["当事者代理人"] = "代";
+            foreach (var head in new[] { "", "事件〈１〉・", "事件〈１〉『略』・" })
+            {
+                ds.Values[head + "当事者〈１〉・氏名"] = "甲";
+                ds.Values[head + "当事者〈２〉・氏名"] = "乙";
+            }
+            ds.Values["当事者〈１〉『略』・氏名"] = "甲";
+            ds.Values["当事者〈２〉『略』・氏名"] = "乙";
+            var p = new GenTextMergeProcessor(doc, ds);
+            var merge = System.Threading.Tasks.Task.Run(() => p.DoMerge());
+            Assert.True(merge.Wait(5000), "DoMerge did not end");
+            Assert.Equal(expected, p.ToString());
         }
 
         [Fact]

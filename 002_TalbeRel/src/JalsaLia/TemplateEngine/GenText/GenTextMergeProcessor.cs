@@ -269,7 +269,8 @@ namespace JalsaLia.TemplateEngine.GenText
         /// <param name="data">設定する値</param>
         private void inputDataString(string hensuu, string data)
         {
-            SetCarretText(data);
+            // 挿入した値の後ろから検索を続ける（値の中の【】は変数Keyとして扱わない）
+            this.carretStart = this.carretEnd + SetCarretText(data);
         }
 
         /// <summary>
@@ -288,9 +289,10 @@ namespace JalsaLia.TemplateEngine.GenText
             // A negative count is treated as zero: the area is removed and nothing is inserted.
             if (maxCount < 0) maxCount = 0;
 
-            //繰り返し領域を探す。
+            //繰り返し領域を探す。見付からなければ、変数Keyを残してその後ろから検索を続ける。
             if (SearchLoopStr().Found == false)
             {
+                this.carretStart = this.carretEnd;
                 return;
             }
             // SearchLoopStr has moved the cursors to cover the area from 《 through 》.
@@ -299,7 +301,7 @@ namespace JalsaLia.TemplateEngine.GenText
 
             //繰り返し領域の本文を取り出してから、領域全体を削除する。
             int startPosLoopArea = FindLoopAreaCopyStartPos(this.carretStart);
-            if (startPosLoopArea >= 0)
+            if (startPosLoopArea >= 0 && startPosLoopArea < this.carretEnd)
             {
                 // The body lies between the ｝ closing the head and the final 》: for 《｛【A】｝xyz》 it
                 // is xyz.
@@ -325,6 +327,12 @@ namespace JalsaLia.TemplateEngine.GenText
                     this.carretStart = this.carretEnd;
                 }
             }
+            else
+            {
+                // 領域内に｝が無ければ、領域を残してその後ろから検索を続ける。
+                this.carretStart = this.carretEnd;
+                return;
+            }
 
             //カーソルを元の位置に戻す。
             this.carretStart = orgStart;
@@ -343,7 +351,11 @@ namespace JalsaLia.TemplateEngine.GenText
 
         private string ReplaceFieldName(string work, string input, string replacement)
         {
-            work = work.Replace(input, replacement);
+            // 変数名の直後が・】『［の時だけ置換する（同じ文字で始まる別の変数名は置換しない）
+            foreach (char next in "・】『［")
+            {
+                work = work.Replace(input + next, replacement + next);
+            }
             return work;
         }
 

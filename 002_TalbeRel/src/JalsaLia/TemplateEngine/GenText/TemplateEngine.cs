@@ -153,12 +153,14 @@ namespace JalsaLia.TemplateEngine.GenText {
                         strFieldPath = strFieldPath.Replace("［" + item.ToolStyle + "］", "");
                     }
 
-                    if (strHensu.Substring(strHensu.Length - 1, 1) == "〉")
+                    // The subscript is read from the trimmed name with its styles removed, so 〈１〉 is
+                    // found wherever the styles stood, and an empty segment is left as it is.
+                    if (strFieldPath.EndsWith("〉", StringComparison.Ordinal))
                     {
-                        int subscriptPos = strHensu.LastIndexOf("〈");
+                        int subscriptPos = strFieldPath.LastIndexOf("〈");
                         if (subscriptPos >= 0)
                         {
-                            string strSubscriptNumber = strHensu.Substring(subscriptPos + 1, strHensu.Length - subscriptPos - 2);
+                            string strSubscriptNumber = strFieldPath.Substring(subscriptPos + 1, strFieldPath.Length - subscriptPos - 2);
                             if (strSubscriptNumber == "数")
                             {
                                 //〈数〉は添え字0として扱う
