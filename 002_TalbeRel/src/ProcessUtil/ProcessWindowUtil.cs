@@ -29,14 +29,20 @@ namespace TalbeRel.ProcessUtil
                 // Matched by process name first, then by full path compared through ToLower, so
                 // copies of the same exe in other folders are excluded.
                 Process[] matchProcess = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(exePath));
-                // An exception from any process, such as an unreadable MainModule, ends the whole
-                // scan; only matches found before it are returned.
+                // A process whose MainModule can't be read is skipped, and the scan goes on with
+                // the rest.
                 foreach (Process p in matchProcess)
                 {
                     // For some reason, p.MainModule may be inaccessible
-                    if (p.MainModule.FileName.ToLower() == exePath.ToLower())
+                    try
                     {
-                        list.Add(p);
+                        if (p.MainModule.FileName.ToLower() == exePath.ToLower())
+                        {
+                            list.Add(p);
+                        }
+                    }
+                    catch
+                    {
                     }
                 }
             }
