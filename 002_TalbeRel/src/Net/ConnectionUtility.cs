@@ -55,6 +55,10 @@ namespace TalbeRel.Net
                 // 失敗の場合は偽を返す
                 return false;
             }
+            finally
+            {
+                ping.Dispose();
+            }
 
             return true;
         }

@@ -82,9 +82,11 @@ namespace TalbeRel.Net {
             if (string.IsNullOrEmpty(targetFile)) throw new ArgumentNullException("targetFile");
             mTargetFile = new FilePath(targetFile);
 
-            // Reset on each call so a Cancel from an earlier run does not abort this one. The
-            // result stays NotChange unless CommitReplace sets Replace.
+            // Reset on each call so a Cancel or the byte counts from an earlier run do not carry
+            // into this one. The result stays NotChange unless CommitReplace sets Replace.
             mCancel = false;
+            mThisTimeCopy = 0;
+            mTotalCopy = 0;
             mResultStatus = UriFileResourceUpdateResultStatus.NotChange;
 
             try {

@@ -173,8 +173,10 @@ namespace TalbeRel.Xml {
 		public static T EntityFromXmlFile<T>(string filename, string xpath) where T : class, IXmlConvert, new() {
 
 			XmlDocument xmlDoc;
-			// Precondition: the file exists and parses. LoadDocument returns null otherwise.
+			// LoadDocument returns null when the file is missing or does not parse, and so does
+			// this method.
 			xmlDoc = LoadDocument(filename);
+			if (xmlDoc == null) return null;
 
 			XmlNode nd = xmlDoc.SelectSingleNode(xpath);
 			// If the XPath matches nothing, the root element is passed to FromXml.
