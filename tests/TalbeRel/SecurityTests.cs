@@ -37,6 +37,18 @@ namespace JalsaLia.Tests.TalbeRel
         }
 
         [Fact]
+        public void SameTextEncryptsDifferentlyAndEarlierCiphertextsStillDecrypt()
+        {
+            var a = PasswordEncrypter.EncryptString("同じtext", "pw1");
+            var b = PasswordEncrypter.EncryptString("同じtext", "pw1");
+            Assert.NotEqual(a, b);
+            Assert.Equal("同じtext", PasswordEncrypter.DecryptString(a, "pw1"));
+            Assert.Equal("同じtext", PasswordEncrypter.DecryptString(b, "pw1"));
+            // written with the fixed salt that earlier versions used
+            Assert.Equal("既存のtext", PasswordEncrypter.DecryptString("DfLWrV3KG76K4PKlCNKUtQ==", "pw1"));
+        }
+
+        [Fact]
         public void PasswordAuthenticationAcceptsOnlyTheSetPassword()
         {
             var auth = new PasswordAuthentication();

@@ -13,6 +13,9 @@ namespace TalbeRel.Encrypt
         private const String Default_Password = "YOUR_DEFAULT_PASSWORD";
         #endregion
 
+        //暗号文の先頭に付けるSaltの長さ（ブロック長の倍数でないので、Saltのない旧形式の暗号文と長さで区別できる）
+        private const int SaltSize = 24;
+
         /// <summary>
         /// 所定のパスワードで暗号化化された文字列を返す
         /// </summary>
@@ -46,11 +49,16 @@ namespace TalbeRel.Encrypt
             //AES暗号化サービスプロバイダ
             var myAes = new RijndaelManaged();
 
-            //共有鍵を作成
+            //共有鍵を作成（暗号化ごとに乱数のSaltを使う）
+            byte[] salt = new byte[SaltSize];
+            using (var rng = new RNGCryptoServiceProvider())
+            {
+                rng.GetBytes(salt);
+            }
             byte[] key;
             byte[] iv;
             PasswordEncrypter.GenerateKeyFromPassword(
-                password, myAes.KeySize, out key, myAes.BlockSize, out iv);
+                password, salt, myAes.KeySize, out key, myAes.BlockSize, out iv);
 
             //共有鍵と初期化ベクタを設定
             myAes.Key = key;
@@ -61,7 +69,13 @@ namespace TalbeRel.Encrypt
             using (ICryptoTransform encryptor = myAes.CreateEncryptor())
             {
                 byte[] strBytes = System.Text.Encoding.UTF8.GetBytes(sourceString);
-                return Convert.ToBase64String(encryptor.TransformFinalBlock(strBytes, 0, strBytes.Length));
+                byte[] encBytes = encryptor.TransformFinalBlock(strBytes, 0, strBytes.Length);
+
+                //Saltを暗号文の前に付けて返す
+                byte[] result = new byte[salt.Length + encBytes.Length];
+                salt.CopyTo(result, 0);
+                encBytes.CopyTo(result, salt.Length);
+                return Convert.ToBase64String(result);
             }
         }
 
@@ -76,11 +90,20 @@ namespace TalbeRel.Encrypt
             //AES暗号化サービスプロバイダ
             var myAes = new RijndaelManaged();
 
-            //共有鍵を作成
+            //共有鍵を作成（先頭にSaltが付いていればそれを、旧形式の暗号文なら固定のSaltを使う）
+            byte[] strBytes = System.Convert.FromBase64String(sourceString);
+            byte[] salt = null;
+            int offset = 0;
+            if (strBytes.Length % (myAes.BlockSize / 8) != 0)
+            {
+                offset = SaltSize;
+                salt = new byte[SaltSize];
+                Array.Copy(strBytes, salt, SaltSize);
+            }
             byte[] key;
             byte[] iv;
             PasswordEncrypter.GenerateKeyFromPassword(
-                password, myAes.KeySize, out key, myAes.BlockSize, out iv);
+                password, salt, myAes.KeySize, out key, myAes.BlockSize, out iv);
 
             //共有鍵と初期化ベクタを設定
             myAes.Key = key;
@@ -90,22 +113,25 @@ namespace TalbeRel.Encrypt
             //明示的な指定不要、デフォルト値
             using (ICryptoTransform decryptor = myAes.CreateDecryptor())
             {
-                byte[] strBytes = System.Convert.FromBase64String(sourceString);
-                return System.Text.Encoding.UTF8.GetString(decryptor.TransformFinalBlock(strBytes, 0, strBytes.Length));
+                return System.Text.Encoding.UTF8.GetString(decryptor.TransformFinalBlock(strBytes, offset, strBytes.Length - offset));
             }
         }
 
         private static void GenerateKeyFromPassword(
             string password,
+            byte[] salt,
             int keySize,
             out byte[] key,
             int blockSize,
             out byte[] iv)
         {
-            //Saltを作る（パスワードを強化するため）
+            //Saltがなければ旧形式の暗号文を読むための固定のSaltを使う
             //Saltは8バイト以上であること
-            System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
-            byte[] salt = utf8.GetBytes("saltは必ず8バイト以上");
+            if (salt == null)
+            {
+                System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
+                salt = utf8.GetBytes("saltは必ず8バイト以上");
+            }
 
             //Saltを使い、PasswordからAESの共有鍵を生成する
             var deriveBytes = new Rfc2898DeriveBytes(password, salt);
