@@ -56,6 +56,7 @@ namespace JalsaLia.Tests.TalbeRel
             public int Amount { get; set; }
             public DateTime Day { get; set; }
             public Item Child { get; set; }
+            public System.Collections.Generic.List<string> Tags { get; set; }
         }
 
         static ColInfSet Columns()
@@ -102,6 +103,24 @@ namespace JalsaLia.Tests.TalbeRel
             File.Delete(path);
             Assert.Equal(4, rows[1].Length);
             Assert.Equal("引用\"あり, カンマ", rows[1][0]);
+        }
+
+        [Fact]
+        public void ExcelPageHeaderLandsInItsCellAndIndexedKeyGivesTheElement()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xls");
+            var cis = new ColInfSet { new ColInf { Header = "名前", KeyName = "Name" }, new ColInf { Header = "札", KeyName = "Tags.[1]" } };
+            var setter = new XlsPageSetter { Header = new XlsHeader { new XlsContent { Row = 3, Column = 1, Value = "表題" } } };
+            var items = new[] { new Item { Name = "甲野", Tags = new System.Collections.Generic.List<string> { "a", "b" } } };
+            ExcelExportUtil.Create(FormatType.Excel, path, cis, items.GetEnumerator(), setter);
+            using (var fs = File.OpenRead(path))
+            {
+                var sheet = new HSSFWorkbook(fs).GetSheetAt(0);
+                Assert.Equal("表題", sheet.GetRow(2)?.GetCell(0)?.StringCellValue);
+                Assert.Equal("名前", sheet.GetRow(4).GetCell(0).StringCellValue);
+                Assert.Equal("b", sheet.GetRow(5).GetCell(1).StringCellValue);
+            }
+            File.Delete(path);
         }
 
         [Fact]

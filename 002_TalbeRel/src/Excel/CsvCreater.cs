@@ -10,8 +10,8 @@ namespace TalbeRel.Excel
 {
     class CSVCreater
     {
-        private CSVCreater _Instance;
-        public CSVCreater Instance
+        private static CSVCreater _Instance;
+        public static CSVCreater Instance
         {
             get
             {

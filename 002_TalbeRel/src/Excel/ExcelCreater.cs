@@ -52,12 +52,12 @@ namespace TalbeRel.Excel
                 if (key.Contains("[") && key.Contains("]"))
                 {
                     var p = type.GetProperty("Item");
-                    if (p != null && false == String.IsNullOrEmpty(bindKey))
+                    if (p != null)
                     {
                         var node2 = key.Replace("[", String.Empty).Replace("]", String.Empty);
                         var idx = Int32.Parse(node2);
                         var value = p.GetValue(obj, new object[] { idx });
-                        return value != null ? GetObjValue(value, bindKey) : null;
+                        return (value != null && false == String.IsNullOrEmpty(bindKey)) ? GetObjValue(value, bindKey) : value;
                     }
                 }
                 else
@@ -97,12 +97,21 @@ namespace TalbeRel.Excel
 
             xlCreator.CreateBook(xlCreatorFile, 1, ExcelCreator.xlVersion.v2000);
 
-            //まずはヘッダ部分出力
-            int nRowStart = 1;
-            nRowStart = DoHeader(xlCreator, cis);
+            try
+            {
+                //まずはヘッダ部分出力
+                int nRowStart = 1;
+                nRowStart = DoHeader(xlCreator, cis);
 
-            //次に書き込み
-            DoWork(xlCreator, cis, itr, nRowStart + 1);
+                //次に書き込み
+                DoWork(xlCreator, cis, itr, nRowStart + 1);
+            }
+            catch
+            {
+                //書き込みに失敗したら保存せずにブックを閉じる
+                xlCreator.CloseBook(false);
+                throw;
+            }
 
             xlCreator.CloseBook(true);
         }
@@ -128,7 +137,7 @@ namespace TalbeRel.Excel
                         var rowcol = String.Empty;
                         if (xh.Row > 0 && xh.Column > 0)
                         {
-                            rowcol = ((Char)(Convert.ToInt32('A') + xh.Row - 1)).ToString() + xh.Column;
+                            rowcol = ((Char)(Convert.ToInt32('A') + xh.Column - 1)).ToString() + xh.Row;
                             var c = xlCreator.Cell(rowcol);
                             if (c != null)
                             {
@@ -251,7 +260,7 @@ namespace TalbeRel.Excel
                             {
                                 c.Attr.Format = ci.FormatDataStr;
                             }
-                            c.Value = Convert.ToDouble(val);
+                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToDouble(val);
                             break;
 
                         case FormatLocalType.Date:

@@ -37,8 +37,7 @@ namespace TalbeRel.Excel
             {
                 case FormatType.CSV:
                     //CSVクリエイト
-                    var csvCreator = new CSVCreater();
-                    csvCreator.Instance.Execute(tmpPath, cis, itr);
+                    CSVCreater.Instance.Execute(tmpPath, cis, itr);
                     break;
 
                 case FormatType.Excel:
