@@ -20,15 +20,18 @@ namespace TalbeRel
         private List<KeyValuePair<string, string>> _kvb;
 
         /// <summary>
-        /// A line break is stored as "$(cr)" and "=" as "$(eq)", so "a=b" in a key becomes
-        /// "a$(eq)b" and the first "=" in a line always splits key from value.
+        /// A line feed is stored as "$(cr)", a carriage return as "$(r)", "=" as "$(eq)" and ";" as
+        /// "$(sc)", so "a=b" in a key becomes "a$(eq)b", the first "=" in a line always splits key
+        /// from value, and no written line starts with the comment mark ";".
         /// </summary>
         private static Dictionary<string, string> _kvbEscChars = new Dictionary<string, string>()
         {
             { "\n", "$(cr)"}, 
+            { "\r", "$(r)"}, 
             { "\t", "$(tab)"}, 
             { "=", "$(eq)"}, 
-            { "\"", "$(dq)"}
+            { "\"", "$(dq)"},
+            { ";", "$(sc)"}
         };
 
         /// <summary>
@@ -53,8 +56,7 @@ namespace TalbeRel
             // ファイルへ書き込み		
             using (StreamWriter sw = new StreamWriter(fileName, false, FileUtility.FileEncoding))
             {
-                // Keys are written in insertion order; a carriage return is not in the escape
-                // table, so a "\r" inside a value can split the line when read back.
+                // Keys are written in insertion order, one line each.
                 foreach (string key in kvb.Keys)
                 {
                     // エスケープ文字をエスケープして書きだす
@@ -675,13 +677,12 @@ namespace TalbeRel
         }
 
         /// <summary>
-        /// 常に真を返す（IDictionary<string,string>メンバ）
+        /// 常に偽を返す（IDictionary<string,string>メンバ）
         /// </summary>
         public bool IsReadOnly
         {
-            // Reports true even though every mutating member works; code that checks this flag
-            // will treat the bag as read-only.
-            get { return true; }
+            // Every mutating member works, so the bag is never read-only.
+            get { return false; }
         }
 
         /// <summary>

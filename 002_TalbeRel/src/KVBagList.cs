@@ -55,10 +55,9 @@ namespace TalbeRel {
             if (nd == null) {
                 throw new ArgumentNullException();
             }
-            // The "//" path searches the whole owning document, not only below nd, so every KVBag
-            // element in it is read; existing items are cleared only when the query returns a
-            // list.
-            var nl = nd.SelectNodes("//KVBag");
+            // nd is the KVBagList element itself: only its KVBag children are read; existing
+            // items are cleared only when the query returns a list.
+            var nl = nd.SelectNodes("KVBag");
             if (nl == null) {
                 return;
             } else {
@@ -91,12 +90,14 @@ namespace TalbeRel {
             if (this.Count != other.Count) {
                 return false;
             }
-            // Order does not matter and matches are not used up: with equal counts, each bag here
-            // needs only some IsSame bag in other.
+            // Order does not matter; each bag here needs its own IsSame bag in other, and a bag in
+            // other that has been matched is not matched again.
+            var used = new bool[other.Count];
             foreach (IKVBag kvb1 in this) {
                 bool found = false;
-                foreach (IKVBag kvb2 in other) {
-                    if (kvb1.IsSame(kvb2)) {
+                for (int i = 0; i < other.Count; i++) {
+                    if (!used[i] && kvb1.IsSame(other[i])) {
+                        used[i] = true;
                         found = true;
                         break;
                     }

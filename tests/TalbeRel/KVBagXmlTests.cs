@@ -63,6 +63,40 @@ namespace JalsaLia.Tests.TalbeRel
         }
 
         [Fact]
+        public void KVBagTextFileKeepsCarriageReturns()
+        {
+            var kvb = new KVBag();
+            kvb.Add("住所", "東京都\r\n千代田区");
+            kvb.Add("次", "x\ry");
+            var txt = Temp(".txt");
+            Assert.True(KVBag.SaveTextFile(txt, kvb));
+            var back = KVBag.LoadTextFile(txt);
+            File.Delete(txt);
+            Assert.Equal("東京都\r\n千代田区", back["住所"]);
+            Assert.Equal("x\ry", back["次"]);
+        }
+
+        [Fact]
+        public void KVBagListReadsOnlyItsOwnBagsAndMatchesEachBagOnce()
+        {
+            var a = new KVBag();
+            a.Add("k", "1");
+            var b = new KVBag();
+            b.Add("k", "2");
+            var doc = XmlCvtUtility.CreateDocument();
+            var root = XmlCvtUtility.AddElement(doc, "Data");
+            new KVBagList { a }.ToXml(root);
+            new KVBagList { b, a }.ToXml(root);
+            var first = new KVBagList();
+            first.FromXml(root.FirstChild);
+            Assert.Single(first);
+            Assert.Equal("1", first[0]["k"]);
+
+            Assert.False(new KVBagList { a, a }.Equals(new KVBagList { a, b }));
+            Assert.True(new KVBagList { a, b }.Equals(new KVBagList { b, (IKVBag)a.Clone() }));
+        }
+
+        [Fact]
         public void XmlHelpersBuildAndReadDocuments()
         {
             var doc = XmlCvtUtility.CreateDocument();
