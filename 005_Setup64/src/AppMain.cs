@@ -137,13 +137,13 @@ namespace Setup64
             {
                 arg = String.Format(" /codebase \"{0}\"", asmPath);
                 // Each tool is awaited and a non-zero exit code counts as a failed registration.
-                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); if (proc.ExitCode != 0) { return false; } }
+                if (runTool(regPath, arg) == false) { return false; }
                 string tlbName = Path.GetFileNameWithoutExtension(asmPath);
                 // The assembly path is not quoted in this argument, unlike the /codebase call, so
                 // it depends on BASE_PATH containing no spaces. The .tlb name comes from the DLL
                 // name, e.g. ValnoTo.dll gives ValnoTo.tlb.
                 arg = String.Format("{0} /tlb:\"{1}.tlb\"", asmPath, tlbName);
-                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); if (proc.ExitCode != 0) { return false; } }
+                if (runTool(regPath, arg) == false) { return false; }
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + asmPath);
@@ -165,7 +165,7 @@ namespace Setup64
                 // /s makes regsvr32 run silently, so its failure is seen only through its exit
                 // code.
                 arg = String.Format(" /s {0}", asmPath);
-                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); bRet &= proc.ExitCode == 0; }
+                bRet &= runTool(regPath, arg);
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + asmPath);
@@ -183,7 +183,7 @@ namespace Setup64
             try
             {
                 arg = tlbPath;
-                using (var proc = Process.Start(regPath, arg)) { proc.WaitForExit(); bRet &= proc.ExitCode == 0; }
+                bRet &= runTool(regPath, arg);
                 if (_verboseMode)
                 {
                     MessageBox.Show("Regist:" + regPath);
@@ -379,6 +379,18 @@ namespace Setup64
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Runs a registration tool and waits for it; a zero exit code is success.
+        /// </summary>
+        private static bool runTool(string toolPath, string arg)
+        {
+            using (var proc = Process.Start(toolPath, arg))
+            {
+                proc.WaitForExit();
+                return proc.ExitCode == 0;
+            }
         }
 
         private static string getAppStartupPath()
