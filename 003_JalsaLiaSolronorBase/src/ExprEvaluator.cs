@@ -20,9 +20,7 @@ namespace JalsaLia.SolronorBase
             eval.initDataSource(strExpr);
 
             // Passing null leaves no table, so any 【name】 fails with a "table not set" message.
-            bool bRet = eval.evalExpression(out dResult, out strErrMsg, null);
-
-            return bRet;
+            return eval.evalExpression(out dResult, out strErrMsg, null);
         }
         /// <summary>
         /// 式の評価（変数あり）
@@ -36,8 +34,7 @@ namespace JalsaLia.SolronorBase
             var eval = new CSolronorEvalExpWithVariables();
             //ソース文字列を設定する
             eval.initDataSource(strExpr);
-            bool bRet = eval.evalExpression(out dResult, out strErrMsg, nvVariableTable);
-            return bRet;
+            return eval.evalExpression(out dResult, out strErrMsg, nvVariableTable);
         }
     }
 }

@@ -271,7 +271,7 @@ namespace JalsaLia.SolronorBase.Eval
                 if (!skipWhitespace(out ch))
                     throw new CSolronorExceptionWithMsg("文法エラー：定数式がありません");
 
-                dRetVal = (_ov_evalConstant(ch));
+                dRetVal = _ov_evalConstant(ch);
             }
             // The sign is applied after the bracket or constant, so "-(2+3)" is -5.
             return dRetVal * ((uiMode != 0) ? (-1) : 1);

@@ -19,9 +19,8 @@ namespace JalsaLia.SolronorBase.Eval
                 throw new CSolronorExceptionWithMsg("文法エラー：定数式がありません");
 
             //数値定数の評価
-            var dRet = evalNumericConstant(ch);
             // The digit already read is passed on as the first char of the number.
-            return dRet;
+            return evalNumericConstant(ch);
         }
         /// <summary>
         /// 数値の評価

@@ -93,8 +93,7 @@ namespace JalsaLia.SolronorBase.Eval
             }
 
             //数値定数か？
-            decimal dValue = base._ov_evalConstant(ch);
-            return dValue;
+            return base._ov_evalConstant(ch);
         }
 
         /// アルファベット/数値/アンダースコア/xx】で終わることだけが確定している
@@ -530,7 +529,7 @@ namespace JalsaLia.SolronorBase.Eval
         {
             decimal dRetVal = 0;
             decimal dExpr0 = expr();
-            bool bResult = ((dExpr0 != 0) ? true : false);
+            bool bResult = dExpr0 != 0;
             decimal dExpr1 = 0;
             decimal dExpr2 = 0;
             //カンマ読み出し
