@@ -259,10 +259,10 @@ namespace JalsaLia.SolronorBase.Eval
             // A single leading minus is consumed before the operand; "--1" fails because the
             // second minus is not an operand.
             uiMode = match_token(EXPRESS_MINUS);
-            if (match_token(EXPRESS_LPAREN) != 0)
+            if (match_token(EXPRESS_LPAREN) != EXPRESS_ERROR)
             {
                 dRetVal = expr();
-                if (match_token(EXPRESS_RPAREN) == 0)
+                if (match_token(EXPRESS_RPAREN) == EXPRESS_ERROR)
                     throw new CSolronorExceptionWithMsg("括弧が一致しません");
             }
             else
@@ -274,7 +274,7 @@ namespace JalsaLia.SolronorBase.Eval
                 dRetVal = _ov_evalConstant(ch);
             }
             // The sign is applied after the bracket or constant, so "-(2+3)" is -5.
-            return dRetVal * ((uiMode != 0) ? (-1) : 1);
+            return dRetVal * ((uiMode != EXPRESS_ERROR) ? (-1) : 1);
         }
 
         /// <summary>
