@@ -23,7 +23,7 @@ namespace JalsaLia.SolronorBase.Eval
             retVal = 0;
             strErrMsg = string.Empty;
 
-            bool bExcept = false;
+            bool bRet = false;
             // Evaluation mode is reset on every call so a previous exprEx that threw cannot leave
             // variables switched off.
             m_bEvalHensuu = true;
@@ -31,14 +31,14 @@ namespace JalsaLia.SolronorBase.Eval
                 m_nvVar = nvVar;
             try
             {
-                bExcept = evalExpression(out retVal, out strErrMsg);
+                bRet = evalExpression(out retVal, out strErrMsg);
             }
             catch { }
             // The table is dropped after each call so a later call without a table cannot read
             // stale values.
             if (null != m_nvVar)
                 m_nvVar = null;
-            return bExcept;
+            return bRet;
         }
         /// <summary>
         /// 定数式の評価（基底クラスの仮想関数のオーバーライド）
