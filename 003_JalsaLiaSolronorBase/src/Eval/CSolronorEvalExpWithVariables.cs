@@ -378,18 +378,18 @@ namespace JalsaLia.SolronorBase.Eval
             decimal dExpr0 = expr();
             //カンマ読み出し
             char ch;
-            bool bRoudEnd = false;
+            bool bRoundEnd = false;
             if (skipWhitespace(out ch))
             {
                 if (ch == ')')
-                    bRoudEnd = true;
+                    bRoundEnd = true;
                 else if (ch == ',')
                 {
                     decimal dExpr1 = expr();
                     //丸め関数エンド判定
                     if (skipWhitespace(out ch) && ch == ')')
                     {
-                        bRoudEnd = true;
+                        bRoundEnd = true;
                         // A places value of 0 skips scaling, so rounding is to whole numbers.
                         // Example: rup(1.234, 2) is ceil(123.4) * 0.01 = 1.24.
                         if (dExpr1 != 0)
@@ -401,13 +401,13 @@ namespace JalsaLia.SolronorBase.Eval
                         }
                     }
                 }
-                if (!bRoudEnd)
+                if (!bRoundEnd)
                     throw new CSolronorExceptionWithMsg("文法エラー：丸め関数が）で閉じていない");
             }
             else
                 throw new CSolronorExceptionWithMsg("文法エラー：丸め関数の引数がおかしい");
 
-            if (bRoudEnd)
+            if (bRoundEnd)
             {
                 if (dForBaizu != 0)
                     dExpr0 *= dForBaizu;

@@ -9,7 +9,7 @@ namespace JalsaLia.SolronorBase.Eval
         /// 空白を読み飛ばす
         ///　ストリーム終了したらfalseを返す
         ///　チャラと読み捨て　／　ストリーム終了 で終わったら
-        public static bool skipSpacee<_CharStream>(out char ch, _CharStream cstm) where _CharStream : ICSolronorInputCharIt_CSolronorString
+        public static bool skipSpace<_CharStream>(out char ch, _CharStream cstm) where _CharStream : ICSolronorInputCharIt_CSolronorString
         {
             bool bRes;
             while (true)
