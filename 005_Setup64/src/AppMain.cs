@@ -410,26 +410,21 @@ namespace Setup64
 
         private static string getPluginPath()
         {
-            string path = String.Empty;
-            // This is the roaming AppData folder despite the variable name. The Word\Startup and
+            // This is the roaming AppData folder. The Word\Startup and
             // Excel\XLSTART folders under it are the per-user folders that Office loads add-ins
             // from at startup.
-            var mydoc = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = Path.Combine(mydoc, "Microsoft");
-            return path;
+            var appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            return Path.Combine(appData, "Microsoft");
         }
 
         private static string getG2OrgFilesPath()
         {
-            string path = Path.Combine(getG2BasePath(), "OrgFiles");
-            return path;
-        
+            return Path.Combine(getG2BasePath(), "OrgFiles");
         }
 
         private static string getG2DataPath()
         {
-            string path = Path.Combine(getG2BasePath(), "Data");
-            return path;
+            return Path.Combine(getG2BasePath(), "Data");
         }
 
         private static string getG2BasePath()
@@ -437,8 +432,7 @@ namespace Setup64
             // Takes the drive of the Windows system folder, e.g. C:\ gives C:\Legal\Nagomi.
             // BASE_PATH, by contrast, is always on drive C.
             var root = Path.GetPathRoot(Environment.SystemDirectory);
-            var path = Path.Combine(root, "Legal\\Nagomi");
-            return path;
+            return Path.Combine(root, "Legal\\Nagomi");
         }
 
         /// <summary>
