@@ -287,15 +287,15 @@ namespace Setup64
                 // The same source file is also copied into OrgFiles\SysData\Plugin. This second
                 // copy goes ahead even if the first copyFile returned false; that failure is still
                 // returned at the end.
-                string testPath = Path.Combine(orgFile, "nagomi.dot");
+                string orgPluginPath = Path.Combine(orgFile, "nagomi.dot");
 
                 if (File.Exists(sourcePath) == false) { return false; }
 
-                bRet &= copyFile(sourcePath, testPath);
+                bRet &= copyFile(sourcePath, orgPluginPath);
 
                 if (_verboseMode)
                 {
-                    MessageBox.Show("プラグインファイル配置:" + testPath);
+                    MessageBox.Show("プラグインファイル配置:" + orgPluginPath);
                 }
 
                 // Excelプラグインの配置
@@ -311,15 +311,15 @@ namespace Setup64
                     MessageBox.Show("プラグイン登録:" + targetPath);
                 }
 
-                testPath = Path.Combine(orgFile, "nagomi.xla");
+                orgPluginPath = Path.Combine(orgFile, "nagomi.xla");
 
                 if (File.Exists(sourcePath) == false) { return false; }
 
-                bRet &= copyFile(sourcePath, testPath);
+                bRet &= copyFile(sourcePath, orgPluginPath);
 
                 if (_verboseMode)
                 {
-                    MessageBox.Show("プラグインファイル配置:" + testPath);
+                    MessageBox.Show("プラグインファイル配置:" + orgPluginPath);
                 }
 
                 // 起動時に表示される認証ダイアログのＩＮＩファイルを書き換える
