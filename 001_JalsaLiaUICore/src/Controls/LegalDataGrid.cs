@@ -4,9 +4,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
-using System.Windows;
-using System.Windows.Media;
-using System.Windows.Controls.Primitives;
 
 namespace JalsaLia.UI.Core.Controls {
     /// <summary>
