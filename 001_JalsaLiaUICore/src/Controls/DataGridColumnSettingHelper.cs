@@ -202,8 +202,7 @@ namespace JalsaLia.UI.Core.Controls
 
                 if (elem is DataGridColumnHeadersPresenter)
                 {
-                    DataGridColumnHeadersPresenter ret = (DataGridColumnHeadersPresenter)elem;
-                    return ret;
+                    return (DataGridColumnHeadersPresenter)elem;
                 }
 
                 DataGridColumnHeadersPresenter r = GetColumnHeaderPresenter(elem);

@@ -145,8 +145,7 @@ namespace JalsaLia.UI.Core.Controls
       sb.Append(String.Format("Visible={0};", Visible));
       sb.Append(String.Format("SortOrder={0};", SortOrder));
       sb.Append("}");
-      String ret = sb.ToString();
-      return ret;
+      return sb.ToString();
     }
   }
 }

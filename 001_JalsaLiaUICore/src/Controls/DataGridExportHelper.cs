@@ -54,8 +54,7 @@ namespace JalsaLia.UI.Core.Controls
 
             if (!(dpo is DataGrid))
                 return;
-            DataGrid g = (DataGrid)dpo;
-            setting.TargetDataGrid = g;
+            setting.TargetDataGrid = (DataGrid)dpo;
 
             return;
         }
