@@ -155,7 +155,7 @@ namespace JalsaLia.UI.Core.Controls
         foreach (String columnName in splittedKeys)
         {
           // Reset for each column so that a switch to the defaults affects only this column.
-          IKVBag ccVals = value;
+          IKVBag sourceBag = value;
           if (String.IsNullOrEmpty(columnName))
           {
             Log.Write(LogSeverity.Information, "列名がないため列定義を追加しませんでした");
@@ -165,10 +165,10 @@ namespace JalsaLia.UI.Core.Controls
           String displayIndex;
           // If the saved bag has no index for this column, every remaining field of the column is
           // read from the defaults.
-          if (!ccVals.GetValue(columnName + ".DisplayIndex", out displayIndex))
+          if (!sourceBag.GetValue(columnName + ".DisplayIndex", out displayIndex))
           {
             if (this.ColumnSettingDataDefault != null && this.ColumnSettingDataDefault.GetValue(columnName + ".DisplayIndex", out displayIndex))
-            { ccVals = this.ColumnSettingDataDefault; }
+            { sourceBag = this.ColumnSettingDataDefault; }
             else
             {
               displayIndex = System.Int32.MinValue.ToString();
@@ -186,14 +186,14 @@ namespace JalsaLia.UI.Core.Controls
           }
 
           String displayName;
-          if (!ccVals.GetValue(columnName + ".DisplayName", out displayName))
+          if (!sourceBag.GetValue(columnName + ".DisplayName", out displayName))
           {
             displayName = null;
             Log.Write(LogSeverity.Warning, String.Format("列インデックスが定義ファイルに指定されていない:{0}", columnName + ".DisplayName"));
           }
 
           String width;
-          if (!ccVals.GetValue(columnName + ".Width", out width))
+          if (!sourceBag.GetValue(columnName + ".Width", out width))
           {
             width = System.Double.MinValue.ToString();
             Log.Write(LogSeverity.Warning, String.Format("列幅が定義ファイルに指定されていない:{0}", columnName + ".Width"));
@@ -209,7 +209,7 @@ namespace JalsaLia.UI.Core.Controls
           }
 
           String widthUnitStr = null;
-          if (!ccVals.GetValue(columnName + ".WidthUnit", out widthUnitStr))
+          if (!sourceBag.GetValue(columnName + ".WidthUnit", out widthUnitStr))
           {
             widthUnitStr = WidthUnit.UnDefined.ToString();
             Log.Write(LogSeverity.Warning, String.Format("列幅種別が定義ファイルに指定されていない:{0}", columnName + ".WidthUnit"));
@@ -245,7 +245,7 @@ namespace JalsaLia.UI.Core.Controls
           }
 
           String visibleStr;
-          if (!ccVals.GetValue(columnName + ".Visible", out visibleStr))
+          if (!sourceBag.GetValue(columnName + ".Visible", out visibleStr))
           {
             visibleStr = TriState.UnDefined.ToString();
             Log.Write(LogSeverity.Warning, String.Format("列表示状態が定義ファイルに指定されていない:{0}", columnName + ".Visible"));
@@ -266,7 +266,7 @@ namespace JalsaLia.UI.Core.Controls
           }
 
           String sortOrderStr = null;
-          if (!ccVals.GetValue(columnName + ".SortOrder", out sortOrderStr))
+          if (!sourceBag.GetValue(columnName + ".SortOrder", out sortOrderStr))
           {
             sortOrderStr = SortOrder.UnDefined.ToString();
             Log.Write(LogSeverity.Warning, String.Format("ソート順が定義ファイルに指定されていない:{0}", columnName + ".SortOrder"));
@@ -404,19 +404,19 @@ namespace JalsaLia.UI.Core.Controls
         String name = setting.ColumnKey;
         if (CurrentColumnSetting.ContainsKey(name))
         {
-          DataGridColumnSettingItem dataGridColumnSetting = CurrentColumnSetting[name];
-          dataGridColumnSetting.UpdateDefaultValue(setting);
+          DataGridColumnSettingItem currentItem = CurrentColumnSetting[name];
+          currentItem.UpdateDefaultValue(setting);
         }
         else
         {
           // A default column missing from the current setting is inserted at its default index,
           // and the current columns at or after that index move right. Example: current A=0, B=1
           // with new default C=1 gives A=0, C=1, B=2.
-          List<DataGridColumnSettingItem> dgcs = GetSettingListOrderbyIndex();
-          int displayIndex2 = setting.DisplayIndex;
-          AdjustDisplayIndex(displayIndex2, dgcs);
-          DataGridColumnSettingItem dataGridColumnSetting = new DataGridColumnSettingItem(setting);
-          CurrentColumnSetting.Add(name, dataGridColumnSetting);
+          List<DataGridColumnSettingItem> currentList = GetSettingListOrderbyIndex();
+          int insertIndex = setting.DisplayIndex;
+          AdjustDisplayIndex(insertIndex, currentList);
+          DataGridColumnSettingItem newItem = new DataGridColumnSettingItem(setting);
+          CurrentColumnSetting.Add(name, newItem);
         }
       }
     }
