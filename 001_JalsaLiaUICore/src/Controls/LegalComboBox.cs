@@ -112,18 +112,18 @@ namespace JalsaLia.UI.Core.Controls
                         // Digit keys are named D0 to D9, so only their digit is added.
                         this.filterValue += e.Key <= Key.D9 ? ((int)(e.Key - Key.D0)).ToString() : e.Key.ToString().ToUpper();
                         //search now
-                        bool found1 = false;
+                        bool found = false;
                         // Items is already narrowed by the current filter. The longer prefix can
                         // only match a subset of it, so checking these items is enough.
-                        foreach (object o1 in this.Items)
+                        foreach (object item in this.Items)
                         {
-                            if (IsValueOK(o1))
+                            if (IsValueOK(item))
                             {
-                                found1 = true;
+                                found = true;
                                 break;
                             }
                         }
-                        if (!found1)
+                        if (!found)
                         {
                             this.filterValue = lastFilterValue;
                             return;
@@ -204,9 +204,9 @@ namespace JalsaLia.UI.Core.Controls
             if (string.IsNullOrEmpty(filterName)) return true;
             // Reads the property named by FilterName from the item's runtime type by reflection.
             // The item must not be null and must have that property.
-            Object o1 = value.GetType().InvokeMember(filterName, BindingFlags.GetProperty, null, value, new object[] { });
+            Object propertyValue = value.GetType().InvokeMember(filterName, BindingFlags.GetProperty, null, value, new object[] { });
 
-            if (o1 == null)
+            if (propertyValue == null)
             {
                 // An item whose property is null shows only while no filter text is typed.
                 if (string.IsNullOrEmpty(this.filterValue))
@@ -220,11 +220,11 @@ namespace JalsaLia.UI.Core.Controls
                 // "SMITH" starts with it. The filter "SMITHS" is 6 characters against 5, so it
                 // fails here before Substring is called.
                 int length = this.filterValue.Length;
-                if (length > ((string)o1.ToString()).Length)
+                if (length > propertyValue.ToString().Length)
                 {
                     return false;
                 }
-                return (o1.ToString().ToUpper().Substring(0, length) == this.filterValue);
+                return (propertyValue.ToString().ToUpper().Substring(0, length) == this.filterValue);
             }
         }
     }
