@@ -19,20 +19,20 @@ namespace JalsaLia.UI.Core.Controls {
                        System.Windows.Media.Visual {
             // Depth-first search. Each child's subtree is searched before the next sibling.
             // Returns null when no descendant is a T.
-            T childType = default(T);
+            T child = default(T);
             int childrenCount = VisualTreeHelper.GetChildrenCount(parent);
             for (var i = 0; i < childrenCount; i++) {
                 Visual v = (Visual)VisualTreeHelper.GetChild(parent, i);
-                childType = v as T;
-                if (childType == null) {
-                    childType = Helper.GetVisualChild<T>(v);
+                child = v as T;
+                if (child == null) {
+                    child = Helper.GetVisualChild<T>(v);
                 }
-                if (childType != null) {
+                if (child != null) {
                     break;
                 }
             }
 
-            return childType;
+            return child;
 
         }
 

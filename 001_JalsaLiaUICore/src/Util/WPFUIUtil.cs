@@ -19,17 +19,17 @@ namespace JalsaLia.UI.Core.Util
 
             if (!(typeof(Type).IsInstanceOfType(current)))
             {
-                DependencyObject current2 = null;
+                DependencyObject child = null;
 
                 // Only the visual tree is walked, so children that exist only in the logical tree
                 // are not found.
                 for (int i = 0; i < VisualTreeHelper.GetChildrenCount(current); i++)
                 {
-                    current2 = (DependencyObject)GetChildDependencyObject<Type>(VisualTreeHelper.GetChild(current, i));
+                    child = GetChildDependencyObject<Type>(VisualTreeHelper.GetChild(current, i));
 
-                    if (current2 != null)
+                    if (child != null)
                     {
-                        current = current2;
+                        current = child;
                         break;
                     }
                 }
