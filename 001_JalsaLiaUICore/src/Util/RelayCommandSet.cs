@@ -58,7 +58,7 @@ namespace JalsaLia.UI.Core.Util
         /// <returns></returns>
         public ICommand GetCommand(string cmdName, Action<Object> execute)
         {
-            return GetCommand(cmdName, execute, (Predicate<object>)null);
+            return GetCommand(cmdName, execute, null);
         }
 
         /// <summary>
