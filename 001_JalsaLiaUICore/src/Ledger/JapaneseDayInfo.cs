@@ -184,7 +184,7 @@ namespace JalsaLia.UI.Core.Ledger
         /// <summary>
         /// 該当日付が祝日かどうかのフラグを取得します。
         /// </summary>
-        public bool IsHoliday { get { return this.Holiday != 0; } }
+        public bool IsHoliday { get { return this.Holiday != (int)EnumHolidayName.None; } }
 
         /// <summary>
         /// 該当日付の六輝情報を取得いたします。

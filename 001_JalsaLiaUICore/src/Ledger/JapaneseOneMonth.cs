@@ -73,7 +73,7 @@ namespace JalsaLia.UI.Core.Ledger
 		{
 			get
 			{
-				if (this[0].Era == 0)
+				if (this[0].Era == (int)EnumEra.None)
 				{
 					return Title;
 				}
