@@ -369,8 +369,8 @@ namespace JalsaLia.UI.Core.Controls {
         /// F4 opens the calendar on key-up; the sender check limits this to the text box.
         /// </summary>
         private void PreviewKeyUpHandler(object sender, KeyEventArgs e) {
-            DatePickerTextBox te = sender as DatePickerTextBox;
-            if (te == null) {
+            DatePickerTextBox textBox = sender as DatePickerTextBox;
+            if (textBox == null) {
                 return;
             }
             if (e.Key == Key.F4) {

@@ -55,11 +55,11 @@ namespace JalsaLia.UI.Core.Controls
                 // Setting Hours and then Minutes each rewrites SelectedTime and re-enters this
                 // callback. The loop ends once the parsed values equal the current ones, since
                 // equal values raise no callback.
-                string d=GetFixTimeString(e.NewValue as string);
+                string fixedTime=GetFixTimeString(e.NewValue as string);
 
                 // An empty string leaves Hours and Minutes unchanged. A cleared box keeps the
                 // previous numbers for the next arrow step.
-                if (!string.IsNullOrEmpty(d))
+                if (!string.IsNullOrEmpty(fixedTime))
                 {
                     DateTime now = DateTime.Today;
                     // Today's date is prepended so DateTime.TryParse reads the text as a time of
@@ -68,7 +68,7 @@ namespace JalsaLia.UI.Core.Controls
                     DateTime time;
 
                     //日期時間解析
-                    if (DateTime.TryParse(preDate + d, out time))
+                    if (DateTime.TryParse(preDate + fixedTime, out time))
                     {
                         hour = time.Hour;
                         min = time.Minute;

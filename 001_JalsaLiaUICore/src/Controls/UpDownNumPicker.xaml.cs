@@ -226,11 +226,11 @@ namespace JalsaLia.UI.Core.Controls
 
                 if (tb != null)
                 {
-                    string tmp = tb.Text;
+                    string text = tb.Text;
 
                     //正規化取得文字
                     Regex regex = new Regex(@"[^-0-9]");
-                    string number = regex.Replace(tmp, string.Empty);
+                    string number = regex.Replace(text, string.Empty);
 
                     if (number.IndexOf("-") != -1)
                     {
@@ -239,22 +239,22 @@ namespace JalsaLia.UI.Core.Controls
                         number = "-" + number.Replace("-", string.Empty);
                     }
 
-                    int itmp;
-                    int init = Value;
+                    int newValue;
+                    int oldValue = Value;
 
                     // Empty text, a lone "-" or a number beyond int range falls back to RangeMin.
                     // Typed values are not passed through LimitRange.
-                    itmp = int.TryParse(number, out itmp) ? itmp : RangeMin;
-                    if (init != itmp)
+                    newValue = int.TryParse(number, out newValue) ? newValue : RangeMin;
+                    if (oldValue != newValue)
                     {
-                        Value = itmp;
+                        Value = newValue;
                     }
                     // The text is rewritten to its canonical form, e.g. "007" or "7a" becomes "7".
                     // The flag stops the rewrite from being parsed again.
-                    if (tmp != itmp.ToString("D"))
+                    if (text != newValue.ToString("D"))
                     {
                         _canOperate = false;
-                        tb.Text = itmp.ToString("D");
+                        tb.Text = newValue.ToString("D");
                         _canOperate = true;
                     }
                 }

@@ -43,8 +43,8 @@ namespace JalsaLia.UI.Core.Tools
 
             // Only the six named RepeatButtons step the view. Any other click, such as 今月, gives 0
             // and shows the current month.
-            string s = (e.OriginalSource as RepeatButton == null ? string.Empty : ((RepeatButton)e.OriginalSource).Name);
-            switch (s)
+            string buttonName = (e.OriginalSource as RepeatButton == null ? string.Empty : ((RepeatButton)e.OriginalSource).Name);
+            switch (buttonName)
             {
                 case "Minus10Years":
                     changeMonth = -120;
