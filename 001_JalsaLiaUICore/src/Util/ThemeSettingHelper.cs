@@ -110,15 +110,15 @@ namespace JalsaLia.UI.Core.Util
             // The same file is read again as plain XML so the raw text of each FontFamily can be
             // split on commas.
             XElement fontXML = XElement.Load(themePath);
-            var elements = fontXML.Elements(fontFamilyElement).Select(el => el);
+            var elements = fontXML.Elements(fontFamilyElement);
             foreach (var element in elements)
             {
                 foreach (var attribute in element.Attributes(keyAttribute))
                 {
                     // <FontFamily x:Key="FONT-KEY">Arial,"EUDC,はんなり明朝体Ｌ</FontFamily> 
                     // → <FontFamily x:Key="FONT-KEY">Arial, file://C://WINDOWS//Fonts//#EUDC</FontFamily> 等に変更する
-                    fontStyleName = attribute.Value.ToString();
-                    fontName = element.Value.ToString();
+                    fontStyleName = attribute.Value;
+                    fontName = element.Value;
                     // Every comma-separated part that contains "EUDC" is dropped and the rest are
                     // rejoined with "," unchanged. For example, Arial,"EUDC,X becomes Arial,X. If
                     // every part contains EUDC, fontName stays null.
