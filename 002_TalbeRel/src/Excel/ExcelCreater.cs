@@ -37,13 +37,13 @@ namespace TalbeRel.Excel
                 var bindKey = String.Empty;
                 if (keyName.Contains("."))
                 {
-                    var node1 = key.Substring(0, key.IndexOf("."));
+                    var currentKey = key.Substring(0, key.IndexOf("."));
 
                     //次のバインドキー
                     bindKey = key.Substring(key.IndexOf(".") + 1);
 
                     //今のキー
-                    key = node1;
+                    key = currentKey;
                 }
 
                 var type = obj.GetType();
@@ -54,8 +54,8 @@ namespace TalbeRel.Excel
                     var p = type.GetProperty("Item");
                     if (p != null)
                     {
-                        var node2 = key.Replace("[", String.Empty).Replace("]", String.Empty);
-                        var idx = Int32.Parse(node2);
+                        var indexText = key.Replace("[", String.Empty).Replace("]", String.Empty);
+                        var idx = Int32.Parse(indexText);
                         var value = p.GetValue(obj, new object[] { idx });
                         return (value != null && false == String.IsNullOrEmpty(bindKey)) ? GetObjValue(value, bindKey) : value;
                     }
@@ -175,14 +175,14 @@ namespace TalbeRel.Excel
                     var bookChar = String.Empty;
                     if (nLocal < 26)
                     {
-                        var temp = (Char)(nLocal++ + Convert.ToInt32('A'));
-                        bookChar = temp.ToString() + pagesetterRow.ToString();
+                        var letter = (Char)(nLocal++ + Convert.ToInt32('A'));
+                        bookChar = letter.ToString() + pagesetterRow.ToString();
                     }
                     else
                     {
-                        var temp1 = (Char)(nLocal / 26 + Convert.ToInt32('A') - 1);
-                        var temp2 = (Char)(nLocal % 26 + Convert.ToInt32('A'));
-                        bookChar = temp1.ToString() + temp2.ToString() + pagesetterRow.ToString();
+                        var firstLetter = (Char)(nLocal / 26 + Convert.ToInt32('A') - 1);
+                        var secondLetter = (Char)(nLocal % 26 + Convert.ToInt32('A'));
+                        bookChar = firstLetter.ToString() + secondLetter.ToString() + pagesetterRow.ToString();
                         nLocal++;
                     }
                     var c = xlCreator.Cell(bookChar);
@@ -227,14 +227,14 @@ namespace TalbeRel.Excel
                     var xlChar = String.Empty;
                     if (nColumn < 26)
                     {
-                        var temp = (Char)(nColumn++ + Convert.ToInt32('A'));
-                        xlChar = temp.ToString() + nRow.ToString();
+                        var letter = (Char)(nColumn++ + Convert.ToInt32('A'));
+                        xlChar = letter.ToString() + nRow.ToString();
                     }
                     else
                     {
-                        var temp1 = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
-                        var temp2 = (Char)(nColumn % 26 + Convert.ToInt32('A'));
-                        xlChar = temp1.ToString() + temp2.ToString() + nRow.ToString();
+                        var firstLetter = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
+                        var secondLetter = (Char)(nColumn % 26 + Convert.ToInt32('A'));
+                        xlChar = firstLetter.ToString() + secondLetter.ToString() + nRow.ToString();
                         nColumn++;
                     }
                     var c = xlCreator.Cell(xlChar);
