@@ -247,12 +247,12 @@ namespace TalbeRel.Excel
                             {
                                 c.Attr.Format = ci.FormatDataStr;
                             }
-                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToInt32(val);
+                            c.Value = (val == null) ? ci.InitializeValue : Convert.ToInt32(val);
                             break;
 
                         case FormatLocalType.Number3Kugiri:
                             c.Attr.Format = "#,###";
-                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToInt32(val);
+                            c.Value = (val == null) ? ci.InitializeValue : Convert.ToInt32(val);
                             break;
 
                         case FormatLocalType.Double:
@@ -260,7 +260,7 @@ namespace TalbeRel.Excel
                             {
                                 c.Attr.Format = ci.FormatDataStr;
                             }
-                            c.Value = (val == null) ? ci.InitializeValue : (object)Convert.ToDouble(val);
+                            c.Value = (val == null) ? ci.InitializeValue : Convert.ToDouble(val);
                             break;
 
                         case FormatLocalType.Date:
