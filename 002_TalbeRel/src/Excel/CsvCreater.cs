@@ -31,13 +31,13 @@ namespace TalbeRel.Excel
             var bindKey = String.Empty;
             if (keyName.Contains("."))
             {
-                var node1 = key.Substring(0, key.IndexOf("."));
+                var currentKey = key.Substring(0, key.IndexOf("."));
 
                 //次のバインドキー
                 bindKey = key.Substring(key.IndexOf(".") + 1);
 
                 //今のキー
-                key = node1;
+                key = currentKey;
             }
 
             var type = obj.GetType();
