@@ -66,13 +66,12 @@ namespace TalbeRel.Excel
 
         public void Execute(String path,ColInfSet cis, System.Collections.IEnumerator itr)
         {
-            String xlCreatorFile = path;
-            if (File.Exists(xlCreatorFile))
+            if (File.Exists(path))
             {
-                File.Delete(xlCreatorFile);
+                File.Delete(path);
             }
 
-            using (StreamWriter wr = new StreamWriter(xlCreatorFile, true, System.Text.Encoding.GetEncoding("Shift_JIS")))
+            using (StreamWriter wr = new StreamWriter(path, true, System.Text.Encoding.GetEncoding("Shift_JIS")))
             {
 
                 //まずはヘッダ部分出力

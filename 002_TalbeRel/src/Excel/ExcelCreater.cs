@@ -87,15 +87,14 @@ namespace TalbeRel.Excel
 
         public void Execute(String path, ColInfSet cis, System.Collections.IEnumerator itr)
         {
-            String xlCreatorFile = path;
-            if (File.Exists(xlCreatorFile))
+            if (File.Exists(path))
             {
-                File.Delete(xlCreatorFile);
+                File.Delete(path);
             }
 
             ExcelCreator.XlsCreator xlCreator = new ExcelCreator.XlsCreator();
 
-            xlCreator.CreateBook(xlCreatorFile, 1, ExcelCreator.xlVersion.v2000);
+            xlCreator.CreateBook(path, 1, ExcelCreator.xlVersion.v2000);
 
             try
             {
