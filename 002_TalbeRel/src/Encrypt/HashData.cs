@@ -116,18 +116,17 @@ namespace TalbeRel.Encrypt
             string hashValueStr;
 
             // hashDataから、ハッシュタイプとハッシュ値を取り出す
-            int semicolonIdx = hashData.IndexOf(":");
-            // Named semicolonIdx but searches for a colon; a leading colon means no type, ":ABCD"
-            // yields SHA-1 with value "ABCD".
-            if (semicolonIdx == 0)
+            int colonIdx = hashData.IndexOf(":");
+            // A leading colon means no type: ":ABCD" yields SHA-1 with value "ABCD".
+            if (colonIdx == 0)
             {
                 hashTypeStr = "";
                 hashValueStr = hashData.Substring(1);
             }
-            else if (semicolonIdx > 0)
+            else if (colonIdx > 0)
             {
-                hashTypeStr = hashData.Substring(0, semicolonIdx);
-                hashValueStr = hashData.Substring(semicolonIdx + 1);
+                hashTypeStr = hashData.Substring(0, colonIdx);
+                hashValueStr = hashData.Substring(colonIdx + 1);
             }
             else
             {
