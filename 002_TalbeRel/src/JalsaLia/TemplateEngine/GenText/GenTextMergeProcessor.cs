@@ -208,7 +208,7 @@ namespace JalsaLia.TemplateEngine.GenText
         {
             string strCandidateText = string.Empty; //変数名候補文字列
             int nextPos = this.carretStart;
-            bool foundArrow = false;
+            bool foundField = false;
 
             if (nextPos < this.sb.Length)
             {
@@ -230,14 +230,14 @@ namespace JalsaLia.TemplateEngine.GenText
                             this.carretEnd++;
                         }
                         strCandidateText = GetCarretText();
-                        foundArrow = true;
+                        foundField = true;
                     }
                 }
             }
             
             //変数の直前が《｛であれば繰り返し領域の中とみなす
             bool isInLoop = false;
-            if (foundArrow)
+            if (foundField)
             {
                 // Exactly the two characters before 【 must be 《｛; a field at index 0 or 1 can't
                 // open a loop.
@@ -254,7 +254,7 @@ namespace JalsaLia.TemplateEngine.GenText
 
             SearchResult result = new SearchResult()
             {
-                Found = foundArrow,
+                Found = foundField,
                 Hensuu = strCandidateText,
                 InLoop = isInLoop
             };
@@ -305,7 +305,7 @@ namespace JalsaLia.TemplateEngine.GenText
             {
                 // The body lies between the ｝ closing the head and the final 》: for 《｛【A】｝xyz》 it
                 // is xyz.
-                string startText = GetText(startPosLoopArea + 1, this.carretEnd - 1);
+                string bodyText = GetText(startPosLoopArea + 1, this.carretEnd - 1);
                 SetText(this.carretStart, carretEnd, "");
                 //件数分、添え字を付けた本文を挿入する。
                 for (long index = 0; index < maxCount; index++)
@@ -316,7 +316,7 @@ namespace JalsaLia.TemplateEngine.GenText
                     fieldPathTemp.Items[fieldPathTemp.Items.Count - 1].Subscript = (int)index + 1; // 添え字は1から付ける
 
                     // 末尾の】を除いた変数名で置換する
-                    string strMatchReplacement = ReplaceFieldName(startText, fieldPath.Name.Substring(0, fieldPath.Name.Length - 1),
+                    string strMatchReplacement = ReplaceFieldName(bodyText, fieldPath.Name.Substring(0, fieldPath.Name.Length - 1),
                         fieldPathTemp.Name.Substring(0, fieldPathTemp.Name.Length - 1));
 
                     //置換結果を挿入する
@@ -365,11 +365,11 @@ namespace JalsaLia.TemplateEngine.GenText
         /// <returns>繰り返し領域の検索結果</returns>
         private SearchResult SearchLoopStr()
         {
-            bool arrowFound = false;
+            bool areaFound = false;
 
             //現在位置から前へ遡り、対応する《を探す
             int startPos = this.carretStart;
-            int checkStart = 0;
+            int depth = 0;
             // Walks backward counting 《 as +1 and 》 as -1, so complete 《...》 pairs cancel out and
             // the stop at 1 lands on the 《 enclosing the field.
             while (startPos >= 0)
@@ -379,58 +379,58 @@ namespace JalsaLia.TemplateEngine.GenText
                 switch (checkString)
                 {
                     case "《":
-                        checkStart++;
+                        depth++;
                         break;
                     case "》":
-                        checkStart--;
+                        depth--;
                         break;
                 }
 
                 startPos = currentCheckPos;
-                if (checkStart == 1)
+                if (depth == 1)
                 {
                     break;
                 }
             }
 
             int endPos = this.carretEnd;
-            if (checkStart == 1)
+            if (depth == 1)
             {
                 //現在位置から後ろへ進み、対応する》を探す
-                checkStart = 0;
+                depth = 0;
                 // Walks forward from just after the field with the same counts; the 》 bringing the
                 // count to -1 closes the area, and endPos ends one past it.
                 while (endPos < this.sb.Length)
                 {
                     int currentEndPos = endPos + 1;
-                    string checString = GetText(endPos, currentEndPos);
-                    switch (checString)
+                    string checkString = GetText(endPos, currentEndPos);
+                    switch (checkString)
                     {
                         case "《":
-                            checkStart++;
+                            depth++;
                             break;
                         case "》":
-                            checkStart--;
+                            depth--;
                             break;
                     }
 
                     endPos = currentEndPos;
-                    if (checkStart == -1)
+                    if (depth == -1)
                     {
                         break;
                     }
                 }
             }
 
-            if (checkStart == -1)
+            if (depth == -1)
             {
                 this.carretStart = startPos;
                 this.carretEnd = endPos;
-                arrowFound = true;
+                areaFound = true;
             }
 
             SearchResult ret = new SearchResult();
-            ret.Found = arrowFound;
+            ret.Found = areaFound;
             ret.Hensuu = "";
 
             return ret;
