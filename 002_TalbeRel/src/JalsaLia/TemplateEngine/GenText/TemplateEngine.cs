@@ -213,14 +213,14 @@ namespace JalsaLia.TemplateEngine.GenText {
             // The enum value is cast straight to VbStrConv, with locale 0.
             return Microsoft.VisualBasic.Strings.StrConv(data, (VbStrConv)type, 0);
         }
-        public static string GetInnerString(this string source, char startChar, char endCahr)
+        public static string GetInnerString(this string source, char startChar, char endChar)
         {
             // Returns the text between the first startChar and the first endChar after it, or ""
             // if either is missing: "x【a】【b】" gives "a".
             int pos = source.IndexOf(startChar);
             if (pos >= 0)
             {
-                int posEnd = source.IndexOf(endCahr, pos + 1);
+                int posEnd = source.IndexOf(endChar, pos + 1);
                 if (posEnd >= 0)
                 {
                     return source.Substring(pos + 1, posEnd - pos - 1);
