@@ -213,18 +213,18 @@ namespace TalbeRel
                 return DateTime.MinValue;
             }
             //10進数に変換
-            decimal val2 = (decimal)source;
-            int ss = (int)(val2 % 100);
-            val2 = Math.Floor(val2 / 100);
-            int mm = (int)(val2 % 100);
-            val2 = Math.Floor(val2 / 100);
-            int hh = (int)(val2 % 100);
-            val2 = Math.Floor(val2 / 100);
-            int dd = (int)(val2 % 100);
-            val2 = Math.Floor(val2 / 100);
-            int mo = (int)(val2 % 100);
-            val2 = Math.Floor(val2 / 100);
-            int yyyy = (int)val2;
+            decimal remaining = source;
+            int ss = (int)(remaining % 100);
+            remaining = Math.Floor(remaining / 100);
+            int mm = (int)(remaining % 100);
+            remaining = Math.Floor(remaining / 100);
+            int hh = (int)(remaining % 100);
+            remaining = Math.Floor(remaining / 100);
+            int dd = (int)(remaining % 100);
+            remaining = Math.Floor(remaining / 100);
+            int mo = (int)(remaining % 100);
+            remaining = Math.Floor(remaining / 100);
+            int yyyy = (int)remaining;
             return new DateTime(yyyy, mo, dd, hh, mm, ss);
         }
 
