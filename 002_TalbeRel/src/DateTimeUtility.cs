@@ -35,8 +35,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static String ToIso8601(DateTime dtm)
         {
-            var ret = dtm.ToString("yyyy-MM-dd'T'HH:mm:ss");
-            return ret;
+            return dtm.ToString("yyyy-MM-dd'T'HH:mm:ss");
         }
 
         /// <summary>
@@ -46,8 +45,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static String ToIso8601Short(DateTime dtm)
         {
-            var ret = dtm.ToString("yyyyMMdd'T'HHmmss");
-            return ret;
+            return dtm.ToString("yyyyMMdd'T'HHmmss");
         }
 
         /// <summary>

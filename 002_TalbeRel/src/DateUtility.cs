@@ -117,8 +117,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static DateTime GetYearHead(DateTime date)
         {
-            DateTime result = new DateTime(date.Year, 1, 1);
-            return result;
+            return new DateTime(date.Year, 1, 1);
         }
 
         /// <summary>
@@ -128,8 +127,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static DateTime GetYearTail(DateTime date)
         {
-            DateTime result = new DateTime(date.Year, 12, 31);
-            return result;
+            return new DateTime(date.Year, 12, 31);
         }
 
         /// <summary>
@@ -139,8 +137,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static DateTime GetMonthHead(DateTime date)
         {
-            DateTime result = new DateTime(date.Year, date.Month, 1);
-            return result;
+            return new DateTime(date.Year, date.Month, 1);
         }
 
         /// <summary>
@@ -235,8 +232,7 @@ namespace TalbeRel
         public static DateTime GetNow()
         {
             DateTime now = DateTime.Now;
-            DateTime rst = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
-            return rst;
+            return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
         }
     }
 }
