@@ -44,7 +44,6 @@ namespace TalbeRel
         public static object GetClrInstanceFromFile(String fileName, String typeName)
         {
             Assembly asm = null;
-            AppDomain current = AppDomain.CurrentDomain;
             try
             {
                 // LoadFrom takes a file path; a relative path is resolved against the current
@@ -156,8 +155,7 @@ namespace TalbeRel
 
             // Null when the assembly has no resource with exactly this name; the caller owns the
             // returned stream and must dispose it.
-            Stream reader = asm.GetManifestResourceStream(context);
-            return reader;
+            return asm.GetManifestResourceStream(context);
         }
     }
 }
