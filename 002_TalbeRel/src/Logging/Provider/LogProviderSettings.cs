@@ -54,8 +54,7 @@ namespace TalbeRel.Logging.Provider {
         /// </returns> 
         protected override ConfigurationElement CreateNewElement() {
 
-            var elememnt = new LogProviderElement();
-            return elememnt;
+            return new LogProviderElement();
         }
 
         public LogProviderElement this[string name] {
