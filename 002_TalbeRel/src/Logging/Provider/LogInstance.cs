@@ -19,8 +19,8 @@ namespace TalbeRel.Logging.Provider {
         /// <summary>
         /// Rpg^
         /// </summary>
-        public LogInstance(ILogProvider privider, string category) {
-            this.provider = privider;
+        public LogInstance(ILogProvider provider, string category) {
+            this.provider = provider;
             if (this.provider == null) {
                 // A null provider becomes NullLogProvider, so Write never needs a null check.
                 this.provider = new NullLogProvider();
