@@ -12,8 +12,7 @@ namespace TalbeRel {
         public static KVBagList LoadXmlFile(string fileName) {
             XmlDocument doc = new XmlDocument();
             doc.Load(fileName);
-            KVBagList list = KVBagList.FromXmlDocument(doc);
-            return list;
+            return KVBagList.FromXmlDocument(doc);
         }
 
         /// <summary>

@@ -350,8 +350,7 @@ namespace TalbeRel.IO
         {
             get
             {
-                string par = Path.GetDirectoryName(mPath);
-                return par;
+                return Path.GetDirectoryName(mPath);
             }
         }
 

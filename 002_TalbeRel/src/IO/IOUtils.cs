@@ -177,8 +177,7 @@ namespace TalbeRel.IO {
             while (retry) {
                 retry = false;
                 try {
-                    FileStream fs = new FileStream(path, fmode, facc, fshr);
-                    return fs;
+                    return new FileStream(path, fmode, facc, fshr);
                 } catch (IOException e) {
                     // Only this one HRESULT is retried, every 10 ms while the elapsed time in
                     // minutes is below wait; any other IOException, or this one after that,

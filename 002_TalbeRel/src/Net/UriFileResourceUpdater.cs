@@ -102,8 +102,7 @@ namespace TalbeRel.Net {
                 string f = "";
                 try { f = mTargetFile.AbsoluteFile; } catch { }
                 string msg = (u + "から" + f + "へのファイルアップデート処理に失敗しました");
-                ApplicationException apex = new ApplicationException(msg, ex);
-                throw apex;
+                throw new ApplicationException(msg, ex);
             } finally {
 
                 // テンポラリファイルを消す

@@ -57,8 +57,7 @@ namespace TalbeRel.Zip.DNZ
 			else {
 				zf = ZipFile.Read(zipFileName);
 			}
-			DNZipFile dnzf = new DNZipFile(zf, createParam);
-			return dnzf;
+			return new DNZipFile(zf, createParam);
 		}
 		#endregion
 

@@ -201,8 +201,7 @@ namespace JalsaLia.TemplateEngine.GenText {
             // Copies by rendering and reparsing Name, so the copy holds only what
             // GetFormatName(FormatType.All) writes, and later edits to either path leave the other
             // alone.
-            FieldPath path = new FieldPath(this.Name);
-            return path;
+            return new FieldPath(this.Name);
         }
     }
 
