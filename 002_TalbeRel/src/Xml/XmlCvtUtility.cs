@@ -248,17 +248,17 @@ namespace TalbeRel.Xml {
 			}
 
 			// ファイルをロードする
-			XmlDocument _doc = null;
+			XmlDocument doc = null;
 			try {
-				_doc = new XmlDocument();
+				doc = new XmlDocument();
 				// With no resolver, external DTDs and entities are not fetched.
-				_doc.XmlResolver = null;
-				_doc.Load(fileName);
+				doc.XmlResolver = null;
+				doc.Load(fileName);
 			} catch {
 				// Parse and IO errors give null, the same result as a missing file.
 				return null;
 			}
-			return _doc;
+			return doc;
 		}
 
 		/// <summary>
