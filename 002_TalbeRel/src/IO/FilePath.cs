@@ -724,12 +724,12 @@ namespace TalbeRel.IO
         /// <returns>テンポラリファイル名</returns>
         public FilePath MakeFamilyTempFilePath()
         {
-            string tmpFilePathStr = AbsoluteFile; // 元にされるファイルの絶対パス
+            string basePath = AbsoluteFile; // 元にされるファイルの絶対パス
             // Tries "<full path>.tmp0" through ".tmp9999"; the chosen name is not reserved, so
             // another process can take it before the caller uses it.
             for (int i = 0; i < 10000; i++)
             {
-                string temp = tmpFilePathStr + ".tmp" + i; // ファイルの絶対名を取得して
+                string temp = basePath + ".tmp" + i; // ファイルの絶対名を取得して
                 FilePath tempPath = new FilePath(temp);  // ファイルのテンポラリパス名作成
 
                 if (!tempPath.IsExists)
