@@ -35,9 +35,9 @@ namespace TalbeRel.IO {
         public static System.IO.Stream GetOutputStream(string filePath) {
             // Missing parent folders are made first (a bare file name has none); FileMode.Create
             // then truncates any existing file.
-            string path = Path.GetDirectoryName(filePath);
-            if (!string.IsNullOrEmpty(path) && !Directory.Exists(path)) {
-                Directory.CreateDirectory(path);
+            string dir = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir)) {
+                Directory.CreateDirectory(dir);
             }
             return new FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write);
         }
