@@ -156,10 +156,10 @@ namespace TalbeRel.Zip
 			// null.
 			using (DNZipFile dnzipFile = DNZipFile.Read(zipFileName, createParam))
 			{
-				IZipEntry ett = dnzipFile.GetEntry(entryName);
-				if (ett != null)
+				IZipEntry entry = dnzipFile.GetEntry(entryName);
+				if (entry != null)
 				{
-					return ett.GetInputStream();
+					return entry.GetInputStream();
 				}
 			}
 			return null;
