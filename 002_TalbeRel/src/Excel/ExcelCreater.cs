@@ -168,21 +168,21 @@ namespace TalbeRel.Excel
 
             //Headerの生成
             {
-                int nLocal = 0;
+                int nColumn = 0;
                 foreach (ColInf ci in cis)
                 {
                     var bookChar = String.Empty;
-                    if (nLocal < 26)
+                    if (nColumn < 26)
                     {
-                        var letter = (Char)(nLocal++ + Convert.ToInt32('A'));
+                        var letter = (Char)(nColumn++ + Convert.ToInt32('A'));
                         bookChar = letter.ToString() + pagesetterRow.ToString();
                     }
                     else
                     {
-                        var firstLetter = (Char)(nLocal / 26 + Convert.ToInt32('A') - 1);
-                        var secondLetter = (Char)(nLocal % 26 + Convert.ToInt32('A'));
+                        var firstLetter = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
+                        var secondLetter = (Char)(nColumn % 26 + Convert.ToInt32('A'));
                         bookChar = firstLetter.ToString() + secondLetter.ToString() + pagesetterRow.ToString();
-                        nLocal++;
+                        nColumn++;
                     }
                     var c = xlCreator.Cell(bookChar);
                     if (ci.ColWidth > 0)
