@@ -96,13 +96,13 @@ namespace TalbeRel.Excel.Format
         /// <summary>
         /// key名からColInfを取得する
         /// </summary>
-        /// <param name="KeyName"></param>
+        /// <param name="keyName"></param>
         /// <returns></returns>
-        public ColInf GetCI(String KeyName)
+        public ColInf GetCI(String keyName)
         {
             foreach (ColInf ci in this)
             {
-                if (ci.KeyName == KeyName)
+                if (ci.KeyName == keyName)
                 {
                     return ci;
                 }
