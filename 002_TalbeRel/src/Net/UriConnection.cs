@@ -170,11 +170,11 @@ namespace TalbeRel.Net {
         /// <param name="defaultValue">解析できないとき返される値</param>
         /// <returns>int</returns>
         public int GetHeaderFieldInt(string name, int defaultValue) {
-            string valeStr = GetHeaderField(name);
+            string valueStr = GetHeaderField(name);
             try {
                 // Any failure gives defaultValue, including a null value and text outside the int
                 // range.
-                return int.Parse(valeStr);
+                return int.Parse(valueStr);
             } catch (Exception) {
                 // No Side Effect.
             }
@@ -188,11 +188,11 @@ namespace TalbeRel.Net {
         /// <param name="defaultValue">解析できないとき返される値</param>
         /// <returns>DateTime</returns>
         public DateTime? GetHeaderFieldDate(string name, DateTime? defaultValue) {
-            string valeStr = GetHeaderField(name);
+            string valueStr = GetHeaderField(name);
             try {
                 // DateTime.Parse converts a value with a GMT designator to local time. Absent or
                 // unparsable headers give defaultValue.
-                return DateTime.Parse(valeStr);
+                return DateTime.Parse(valueStr);
             } catch (Exception) {
                 // No Side Effect.
             }
