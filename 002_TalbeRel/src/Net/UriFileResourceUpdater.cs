@@ -138,9 +138,9 @@ namespace TalbeRel.Net {
         /// <summary>
         /// Holds the status line and headers of the last response, including a 304 reply.
         /// </summary>
-        private string mReponseHeaderString = string.Empty;
+        private string mResponseHeaderString = string.Empty;
         public string GetResponseHeaderString() {
-            return mReponseHeaderString;
+            return mResponseHeaderString;
         }
 
         #endregion
@@ -168,7 +168,7 @@ namespace TalbeRel.Net {
                     try {
                         // Capturing headers is optional. A failure here must not stop the
                         // download.
-                        mReponseHeaderString = uriCon.GetResponseHeaderAll();
+                        mResponseHeaderString = uriCon.GetResponseHeaderAll();
                         mLastModified = uriCon.LastModified;
                     } catch {
                     }
@@ -207,7 +207,7 @@ namespace TalbeRel.Net {
                               (int)hres.StatusCode,
                               hres.StatusDescription);
                             sbuf.Append(hres.Headers.ToString());
-                            mReponseHeaderString = sbuf.ToString();
+                            mResponseHeaderString = sbuf.ToString();
                         } catch {
                         }
 
