@@ -80,12 +80,12 @@ namespace TalbeRel.Logging.Provider.TraceLogger
                 {
                     // Only one earlier run is kept: an existing backup is deleted and the current
                     // file takes its place, e.g. trace.log becomes trace.log_bk.
-                    string bakupName = logFileName + "_bk";
-                    if (File.Exists(bakupName))
+                    string backupName = logFileName + "_bk";
+                    if (File.Exists(backupName))
                     {
-                        File.Delete(bakupName);
+                        File.Delete(backupName);
                     }
-                    File.Move(logFileName, bakupName);
+                    File.Move(logFileName, backupName);
                 }
             }
             catch
