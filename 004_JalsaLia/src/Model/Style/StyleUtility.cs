@@ -103,20 +103,20 @@ namespace JalsaLia.Model.Style
             else
             {
                 // Elementでない
-                foreach (XmlNode xn3 in node.ChildNodes)
+                foreach (XmlNode child in node.ChildNodes)
                 {
-                    string tmp_result2 = string.Empty;
-                    if (EvalNodeStyle(xn3, style, ref tmp_result2))
+                    string child_result = string.Empty;
+                    if (EvalNodeStyle(child, style, ref child_result))
                     {
-                        if (! StringUtility.IsBlank(tmp_result2))
+                        if (! StringUtility.IsBlank(child_result))
                         {
                             if (StringUtility.IsBlank(tmp_result))
                             {
-                                tmp_result = tmp_result2;
+                                tmp_result = child_result;
                             }
                             else
                             {
-                                tmp_result = tmp_result + "\n" + tmp_result2;                            
+                                tmp_result = tmp_result + "\n" + child_result;                            
                             }
                         }
                     }
