@@ -19,11 +19,11 @@ namespace JalsaLia.UI.InputSupport.Calendar
         public static bool IsHoliday(DateTime date)
         {
             // 日曜日
-            if ((int)date.DayOfWeek == 0) return true;
+            if (date.DayOfWeek == DayOfWeek.Sunday) return true;
             // Key is zero-padded year, month and day, e.g. 2024-01-08 gives "20240108"; it must
             // match the holiday table's key format exactly.
-            string kyy = (date.Year).ToString("0000") + date.Month.ToString("00") + date.Day.ToString("00");
-            if (_holidays.ContainsKey(kyy)) return true;
+            string key = (date.Year).ToString("0000") + date.Month.ToString("00") + date.Day.ToString("00");
+            if (_holidays.ContainsKey(key)) return true;
             return false;
         }
 
