@@ -293,8 +293,6 @@ namespace JalsaLia.UI.InputSupport
             // then throws a NullReferenceException that is not caught in this method.
             ValnoTo.IDocumentDataSource ds = datasource as ValnoTo.IDocumentDataSource;
 
-            var kvbSet = ds.IndexMap.Values;
-
             SheetSelectorVM vm = new SheetSelectorVM( ds.IndexMap );
             SheetSelectorView view = new SheetSelectorView();
             view.DataContext = vm;

@@ -171,7 +171,6 @@ namespace JalsaLia.UI.ValnoTo
 
         private bool toolExecute(string hensuuBody, string hensuuStyle, ref string result)
         {
-            InputSupportManager man = new InputSupportManager();
             InputSupportType tp = InputSupportType.Text;
             // Names not listed here, and "フォント", open the text dialog.
             switch (hensuuBody)

@@ -37,7 +37,6 @@ namespace JalsaLia.UI.ValnoTo
             // keyString must be a full file path. Every data file is looked up in its directory,
             // not in the working directory.
             string dir = Path.GetDirectoryName(keyString);
-            string file = Path.GetFileName(keyString);
 
             _keyString = keyString;
 
@@ -306,7 +305,6 @@ namespace JalsaLia.UI.ValnoTo
         {
             result = string.Empty;
             // 編集
-            InputSupportManager manager = new InputSupportManager();
             // Passing this lets the dialog read the loaded sheets and index through
             // IDocumentDataSource.
             IAPIStringResult behaveResult = InputSupportManager.PopupDialog(InputSupportType.NodeSelector, hensuuBody, hensuuStyle, this);

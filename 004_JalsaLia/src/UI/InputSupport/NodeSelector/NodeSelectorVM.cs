@@ -484,7 +484,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
         private void onStyleSetting( object par )
         {
             // The result is not used; closing the dialog has no effect on this view model.
-            var apiRst = InputSupportManager.PopupDialog( InputSupportType.StyleSetting, "", "", null );
+            InputSupportManager.PopupDialog( InputSupportType.StyleSetting, "", "", null );
         }
 
     }

@@ -349,7 +349,6 @@ namespace JalsaLia.UI.InputSupport.Time
 
         private void onSetStyle(object par)
         {
-            InputSupportManager man = new InputSupportManager();
             // If the dialog is cancelled, the current style is kept.
             IAPIStringResult result = InputSupportManager.PopupDialog(InputSupportType.StyleSelector, "時刻", this._style, null);
             if (result.Succeeded == false) return;
