@@ -34,8 +34,7 @@ namespace JalsaLia.Model
                 source = tr.ReadToEnd();
             }
 
-            KVBagList resultSet = FromG2String(source);
-            return resultSet;
+            return FromG2String(source);
 
 
         }

@@ -284,8 +284,7 @@ namespace JalsaLia.Model
                 source = sr.ReadToEnd();
             }
 
-            KVBag resultSet = FromG2String(source);
-            return resultSet;
+            return FromG2String(source);
 
         }
 

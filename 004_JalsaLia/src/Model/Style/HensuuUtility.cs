@@ -276,8 +276,7 @@ namespace JalsaLia.Model.Style
                 return source;
             }
 
-            string result = StringUtility.DeQuote(source, DELIMITER_L, DELIMITER_R);
-            return result;
+            return StringUtility.DeQuote(source, DELIMITER_L, DELIMITER_R);
 
         }
 
