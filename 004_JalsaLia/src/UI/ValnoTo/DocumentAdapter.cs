@@ -48,10 +48,10 @@ namespace JalsaLia.UI.ValnoTo
         {
             string result = string.Empty;
 
-            string hensuuStyle2 = StringUtility.IsBlank(hensuuStyle) ? StyleFactory.Instance.GetDefaultStyle("日付") : hensuuStyle;
+            string dateStyle = StringUtility.IsBlank(hensuuStyle) ? StyleFactory.Instance.GetDefaultStyle("日付") : hensuuStyle;
             System.DateTime today = System.DateTime.Today;
             string tResult = string.Empty;
-            if (StyleUtility.ApplySystemStyle("日付", today.ToString(), hensuuStyle2, ref tResult))
+            if (StyleUtility.ApplySystemStyle("日付", today.ToString(), dateStyle, ref tResult))
             {
                 result = tResult;
             }

@@ -218,13 +218,13 @@ namespace JalsaLia.UI.ValnoTo
                 return false;
             }
 
-            string style = string.Empty;
-            if (StyleUtility.EvalNodeCollection(nodes, hensuuStyle, out style) == false)
+            string value = string.Empty;
+            if (StyleUtility.EvalNodeCollection(nodes, hensuuStyle, out value) == false)
             {
                 return false;
             }
 
-            result = style;
+            result = value;
 
             return true;
         }
