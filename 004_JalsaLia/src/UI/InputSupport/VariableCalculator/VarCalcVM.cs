@@ -173,12 +173,12 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
         /// </summary>
         private void applyFormula()
         {
-            Dictionary<string, string> val = new Dictionary<string, string>();
+            Dictionary<string, string> values = new Dictionary<string, string>();
             foreach (FormulaValueVM itemVM in this._fmValueList)
             {
                 // Inputs are normalised to decimal text. A duplicate variable name makes Add
                 // throw.
-                val.Add(itemVM.Name, CastUtility.ToDecimal(itemVM.Value).ToString());
+                values.Add(itemVM.Name, CastUtility.ToDecimal(itemVM.Value).ToString());
             }
 
             foreach (KeyValuePair<string, string> item in this._ctx.FormulaList)
@@ -187,13 +187,13 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
                 decimal res = 0;
                 // Formulas run in list order, and each result is visible to later formulas. If
                 // evaluation fails, the variable keeps its previous value.
-                if (ExprEvaluator.evalExpression(item.Value, val, out res, out expr)) val[item.Key] = res.ToString("G");
+                if (ExprEvaluator.evalExpression(item.Value, values, out res, out expr)) values[item.Key] = res.ToString("G");
             }
 
             // Writing values back raises Value changes, so recalculation is frozen until all
             // values are written.
             this.Freeze();
-            foreach (KeyValuePair<string, string> item in val)
+            foreach (KeyValuePair<string, string> item in values)
             {
                 // BaseSetting["r"] names the variable whose value becomes the calculator result.
                 if (item.Key == this._ctx.BaseSetting["r"])
@@ -224,15 +224,15 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
             // Formualデータのスタイル適用
             try
             {
-                string hensuuStyle = string.Empty;
-                if (this._ctx != null) hensuuStyle = this._ctx.BaseSetting["format"];
+                string format = string.Empty;
+                if (this._ctx != null) format = this._ctx.BaseSetting["format"];
                 // With no formula format, results are shown as whole numbers with thousands
                 // separators, so 1234 becomes "1,234".
-                if (StringUtility.IsBlank(hensuuStyle)) hensuuStyle = "#,##0";
+                if (StringUtility.IsBlank(format)) format = "#,##0";
                 decimal dec = CastUtility.ToDecimal(this._result);
                 // The user style below is applied to the formatted text; the raw result is kept,
                 // so a later restyling formats it afresh.
-                resultValue = dec.ToString(hensuuStyle);
+                resultValue = dec.ToString(format);
             }
             catch { }
 
@@ -307,9 +307,9 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
         /// <param name="par">パラメータです。</param>
         private void onSelectStyle(object par)
         {
-            IAPIStringResult style = InputSupportManager.PopupDialog(InputSupportType.StyleSelector, "金額", this._style, null);
-            if (style.Succeeded == false) return;
-            this._style = style.Result;
+            IAPIStringResult result = InputSupportManager.PopupDialog(InputSupportType.StyleSelector, "金額", this._style, null);
+            if (result.Succeeded == false) return;
+            this._style = result.Result;
             this.OnPropertyChanged("Style");
 
             this.applyStyle();
