@@ -18,7 +18,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
         /// True when the next digit, point or sign key must start a fresh entry. Set after an
         /// operator key or a calculation.
         /// </summary>
-        private bool _flag;
+        private bool _startNewEntry;
 
         private ListBoxItem _selectedFigure;
 
@@ -237,17 +237,17 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     {
                         Value = _buffer;
                         Operator = text;
-                        _flag = true;
+                        _startNewEntry = true;
                     }
                     else
                     {
                         // If digits were typed since the last operator, the pending operation runs
                         // first, so 1 + 2 + shows 3. Otherwise the key only replaces the pending
                         // operator.
-                        if (!_flag)
+                        if (!_startNewEntry)
                         {
                             onExecCalculate(null);
-                            _flag = true;
+                            _startNewEntry = true;
                         }
                         Operator = text;
                     }
@@ -261,10 +261,10 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     onExecCalculate(null);
                     break;
                 case ".":
-                    if (_flag)
+                    if (_startNewEntry)
                     {
                         Buffer = string.Empty;
-                        _flag = false;
+                        _startNewEntry = false;
                     }
                     num = CastUtility.ToDecimal(_buffer + text);
                     // The point is appended directly, bypassing the Buffer setter, whose
@@ -276,10 +276,10 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     }
                     break;
                 case "+/-":
-                    if (_flag)
+                    if (_startNewEntry)
                     {
                         Buffer = string.Empty;
-                        _flag = false;
+                        _startNewEntry = false;
                     }
                     num = CastUtility.ToDecimal(_buffer + text);
                     // With an empty or zero entry, the sign change applies to the left operand, so
@@ -294,10 +294,10 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     }
                     break;
                 default:
-                    if (_flag)
+                    if (_startNewEntry)
                     {
                         Buffer = string.Empty;
-                        _flag = false;
+                        _startNewEntry = false;
                     }
                     num = CastUtility.ToDecimal(_buffer + text);
                     // After the point digits are appended as typed, since the Buffer setter's
@@ -488,7 +488,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
                     break;
             }
             // The next digit then starts a new entry instead of extending the result.
-            _flag = true;
+            _startNewEntry = true;
         }
 
         #endregion
