@@ -165,10 +165,6 @@ namespace JalsaLia.UI.InputSupport.Paragraph
             {
                 throw new DirectoryNotFoundException();
             }
-            if (!System.IO.Directory.Exists(path))
-            {
-                throw new DirectoryNotFoundException();
-            }
             DirectoryInfo dir = new DirectoryInfo(FullPath);
             _fullpath = dir.FullName;
             this.Title = dir.Name;
