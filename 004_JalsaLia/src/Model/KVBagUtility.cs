@@ -104,12 +104,12 @@ namespace JalsaLia.Model
             // The section is read into a fixed 4096-byte buffer, so a longer section is cut off.
             // Entries are separated by '\0'. The count excludes the final terminator, and one more
             // byte is trimmed before decoding as Shift-JIS.
-            uint s = GetPrivateProfileSection(section, buf, buf.Length, fileName);
+            uint length = GetPrivateProfileSection(section, buf, buf.Length, fileName);
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift-JIS");
-            string temp = s > 0 ? enc.GetString(buf, 0, (int)s - 1) : string.Empty;
+            string sectionText = length > 0 ? enc.GetString(buf, 0, (int)length - 1) : string.Empty;
 
 
-            string[] items = temp.Split(new char[] { '\0' });
+            string[] items = sectionText.Split(new char[] { '\0' });
             IKVBag resultSet = new KVBag();
 
             foreach (string item in items)
@@ -162,7 +162,7 @@ namespace JalsaLia.Model
             string k = string.Empty;
             string v = string.Empty;
             bool qFlag = false;
-            string m = @"key";
+            string mode = @"key";
             // This is a small state machine over key=value pairs separated by tab, space,
             // full-width space or a line break. A double-quoted value may contain those separators.
             // Example: a=1 b="x y" gives a → "1" and b → "x y".
@@ -171,13 +171,13 @@ namespace JalsaLia.Model
                 char c = source[i];
 
                 // BNF展開しながら処理していますね…
-                switch (m)
+                switch (mode)
                 {
                     case @"key":
                         // The first '=' ends the key. Later '=' characters are part of the value.
                         if (c == '=')
                         {
-                            m = @"value";
+                            mode = @"value";
                             continue;
                         }
 
@@ -206,7 +206,7 @@ namespace JalsaLia.Model
                                     //厳密に戻す必要がある
                                     k = string.Empty;
                                     v = string.Empty;
-                                    m = @"key";
+                                    mode = @"key";
                                 }
                                 else
                                 {
@@ -222,7 +222,7 @@ namespace JalsaLia.Model
                                     //厳密に戻すことが必要
                                     k = string.Empty;
                                     v = string.Empty;
-                                    m = "key";
+                                    mode = "key";
                                     qFlag = false;
                                 }
                                 else
