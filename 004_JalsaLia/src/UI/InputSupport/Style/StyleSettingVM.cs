@@ -66,18 +66,18 @@ namespace JalsaLia.UI.InputSupport.Style
             }
             // StyleSelectorダイアログを表示する
 
-            // Style名
-            string styleName = par.ToString();
+            // ドメイン名
+            string domain = par.ToString();
 
 
             // マネージャ経由でスタイル選択ダイアログ展開
-            IAPIStringResult behaveResult = InputSupportManager.PopupDialog(InputSupportType.StyleSelector, styleName, null, null);
+            IAPIStringResult behaveResult = InputSupportManager.PopupDialog(InputSupportType.StyleSelector, domain, null, null);
             // Cancelling the dialog leaves the stored value unchanged.
             if (behaveResult.Succeeded == false)
             {
                 return;
             }
-            _kvb.SetValue(styleName, behaveResult.Result);
+            _kvb.SetValue(domain, behaveResult.Result);
             // Raised for the whole Style property so bindings read the changed entry again.
             OnPropertyChanged("Style");
         }
