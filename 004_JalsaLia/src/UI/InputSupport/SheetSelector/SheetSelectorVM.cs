@@ -16,12 +16,12 @@ namespace JalsaLia.UI.InputSupport.SheetSelector
         {
             SheetContext sc;
 
-            foreach( var kvb in kvbSet )
+            foreach( var entry in kvbSet )
             {
-                sc = new SheetContext( kvb.Value );
+                sc = new SheetContext( entry.Value );
                 // The dictionary key is kept as FileName, which popupSheetSelector returns as the
                 // chosen value.
-                sc.FileName = kvb.Key;
+                sc.FileName = entry.Key;
                 _list.Add( sc );
             }
         }
