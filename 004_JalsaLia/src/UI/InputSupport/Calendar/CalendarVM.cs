@@ -86,9 +86,9 @@ namespace JalsaLia.UI.InputSupport.Calendar
         /// </summary>
         private void justify()
         {
-            DateTime fo = new DateTime(_keyDate.Year, _keyDate.Month, 1);
+            DateTime firstOfMonth = new DateTime(_keyDate.Year, _keyDate.Month, 1);
             int wd = 0;
-            switch (fo.DayOfWeek)
+            switch (firstOfMonth.DayOfWeek)
             {
                 case DayOfWeek.Sunday: wd = 0; break;
                 case DayOfWeek.Monday: wd = 1; break;
@@ -101,7 +101,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
 
             // E.g. a month starting on Wednesday (wd 3) begins the grid three days earlier, on the
             // previous Sunday.
-            DateTime tpDate = fo.AddDays(-wd);
+            DateTime gridStart = firstOfMonth.AddDays(-wd);
             // A new list each rebuild, so a grid bound to DayList sees the change.
             _dayList = new List<IDateInfo>();
 
@@ -112,7 +112,7 @@ namespace JalsaLia.UI.InputSupport.Calendar
             // Saturday.
             for (int i = 0; i < 42; i++)
             {
-                DateInfo di = DateInfo.GetDayInfo(tpDate.AddDays(i)) as DateInfo ?? new DateInfo(tpDate.AddDays(i));
+                DateInfo di = DateInfo.GetDayInfo(gridStart.AddDays(i)) as DateInfo ?? new DateInfo(gridStart.AddDays(i));
                 // New cells are created each rebuild; handlers on old cells stay attached until
                 // those cells are collected.
                 di.PropertyChanged += di_PropertyChanged;
