@@ -252,14 +252,12 @@ namespace JalsaLia.TemplateEngine.GenText
                 }
             }
 
-            SearchResult result = new SearchResult()
+            return new SearchResult()
             {
                 Found = foundField,
                 Hensuu = strCandidateText,
                 InLoop = isInLoop
             };
-
-            return result;
         }
 
         /// <summary>
@@ -277,15 +275,15 @@ namespace JalsaLia.TemplateEngine.GenText
         /// 繰り返し領域を件数分展開します。
         /// </summary>
         /// <param name="hensuu">変数Key</param>
-        /// <param name="data">繰り返し件数</param>
-        private void inputDataStringLoop(string hensuu, long data)
+        /// <param name="count">繰り返し件数</param>
+        private void inputDataStringLoop(string hensuu, long count)
         {
             // 最後の項目の添え字を外す。
             FieldPath fieldPath = new FieldPath(hensuu);
             // With the subscript cleared, Name renders the last item bare: 【A・B〈数〉】 becomes 【A・B】.
             fieldPath.Items[fieldPath.Items.Count - 1].Subscript = -1;
 
-            long maxCount = data;
+            long maxCount = count;
             // A negative count is treated as zero: the area is removed and nothing is inserted.
             if (maxCount < 0) maxCount = 0;
 

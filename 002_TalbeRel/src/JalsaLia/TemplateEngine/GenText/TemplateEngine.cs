@@ -138,29 +138,29 @@ namespace JalsaLia.TemplateEngine.GenText {
                 string[] arrHensu = strHensuu.Split('・');
                 foreach (string strHensu in arrHensu)
                 {
-                    string strFieldPath = strHensu.Trim();
+                    string strItemText = strHensu.Trim();
 
                     FieldItem item = new FieldItem();
-                    item.ViewStyle = strFieldPath.GetInnerString('『', '』');
+                    item.ViewStyle = strItemText.GetInnerString('『', '』');
                     if (!string.IsNullOrEmpty(item.ViewStyle))
                     {
-                        strFieldPath = strFieldPath.Replace("『" + item.ViewStyle + "』", "");
+                        strItemText = strItemText.Replace("『" + item.ViewStyle + "』", "");
                     }
 
-                    item.ToolStyle = strFieldPath.GetInnerString('［', '］');
+                    item.ToolStyle = strItemText.GetInnerString('［', '］');
                     if (!string.IsNullOrEmpty(item.ToolStyle))
                     {
-                        strFieldPath = strFieldPath.Replace("［" + item.ToolStyle + "］", "");
+                        strItemText = strItemText.Replace("［" + item.ToolStyle + "］", "");
                     }
 
                     // The subscript is read from the trimmed name with its styles removed, so 〈１〉 is
                     // found wherever the styles stood, and an empty segment is left as it is.
-                    if (strFieldPath.EndsWith("〉", StringComparison.Ordinal))
+                    if (strItemText.EndsWith("〉", StringComparison.Ordinal))
                     {
-                        int subscriptPos = strFieldPath.LastIndexOf("〈");
+                        int subscriptPos = strItemText.LastIndexOf("〈");
                         if (subscriptPos >= 0)
                         {
-                            string strSubscriptNumber = strFieldPath.Substring(subscriptPos + 1, strFieldPath.Length - subscriptPos - 2);
+                            string strSubscriptNumber = strItemText.Substring(subscriptPos + 1, strItemText.Length - subscriptPos - 2);
                             if (strSubscriptNumber == "数")
                             {
                                 //〈数〉は添え字0として扱う
@@ -181,16 +181,16 @@ namespace JalsaLia.TemplateEngine.GenText {
                             }
 
                             //添え字の部分をフィールド名から削る
-                            strFieldPath = strFieldPath.Substring(0, subscriptPos);
+                            strItemText = strItemText.Substring(0, subscriptPos);
                         }
                         else
                         {
                             //〈がない場合は末尾の〉だけを削る
-                            strFieldPath = strFieldPath.Substring(0, strFieldPath.Length - 1);
+                            strItemText = strItemText.Substring(0, strItemText.Length - 1);
                         }
                     }
 
-                    item.Name = strFieldPath;
+                    item.Name = strItemText;
                     this.Items.Add(item);
                 }
             }
