@@ -121,8 +121,7 @@ namespace TalbeRel
             {
                 try
                 {
-                    var value = datetime.Value;
-                    date = value.ToString("ggy年M月d日", culture);
+                    date = datetime.Value.ToString("ggy年M月d日", culture);
                 }
                 catch
                 {
@@ -147,8 +146,7 @@ namespace TalbeRel
             {
                 try
                 {
-                    var value = datetime.Value;
-                    date = value.ToString("ggy年M月d日 H時m分", culture);
+                    date = datetime.Value.ToString("ggy年M月d日 H時m分", culture);
                 }
                 catch
                 {

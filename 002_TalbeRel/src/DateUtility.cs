@@ -19,8 +19,7 @@ namespace TalbeRel
         /// <returns></returns>
         public static DateTime FromDateTimeField(String source)
         {
-            var val = CastUtility.ToLong(source, 0);
-            return FromLongValue(val);
+            return FromLongValue(CastUtility.ToLong(source, 0));
         }
 
         /// <summary>

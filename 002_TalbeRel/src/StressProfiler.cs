@@ -47,8 +47,7 @@ namespace TalbeRel
                 string action = actionName.ToLower();
                 if (!_slot.ContainsKey(action))
                 {
-                    ActionProfiler p = new ActionProfiler(actionName);
-                    _slot.Add(action, p);
+                    _slot.Add(action, new ActionProfiler(actionName));
                 }
                 return _slot[action];
             }
@@ -102,9 +101,8 @@ namespace TalbeRel
 
             public string Report()
             {
-                string ret = "[" + Name + "] (" + Count.ToString() + ") \t"
+                return "[" + Name + "] (" + Count.ToString() + ") \t"
                     + TotalCost.TotalMilliseconds.ToString() + "\tAVG " + Average.ToString();
-                return ret;
             }
         }
 
@@ -150,9 +148,8 @@ namespace TalbeRel
 
             public string Report()
             {
-                string ret = "[" + _name + "] (" + _count.ToString() + ") \t"
+                return "[" + _name + "] (" + _count.ToString() + ") \t"
                     + TotalCost.TotalMilliseconds.ToString() + "\tAVG " + Average.ToString();
-                return ret;
             }
         }
 

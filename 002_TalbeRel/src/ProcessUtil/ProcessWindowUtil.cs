@@ -54,8 +54,7 @@ namespace TalbeRel.ProcessUtil
 
         public static IntPtr[] GetProcessTopWindows(Process process)
         {
-            var checker = new ProcessWindowChecker(process);
-            return checker.GetTopWindows();
+            return new ProcessWindowChecker(process).GetTopWindows();
         }
 
         public static bool IsLegalAppMainWindow(IntPtr hWnd)
