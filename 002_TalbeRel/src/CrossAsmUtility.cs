@@ -118,15 +118,15 @@ namespace TalbeRel
         /// 保存先のディレクトリは事前に作成されている必要があります。
         /// </summary>
         /// <param name="asmName"></param>
-        /// <param name="context"></param>
+        /// <param name="resourceName"></param>
         /// <param name="fileName">保存先位置 あらかじめディレクトリが存在しなければならないことに注意</param>
         /// <returns></returns>
-        public static bool ExtractResource(String asmName, string context, String fileName)
+        public static bool ExtractResource(String asmName, string resourceName, String fileName)
         {
             bool okFlag = false;
             // The stream is disposed once saved. An unknown resource name yields a null stream,
             // which using accepts and which reaches SaveBinaryStream as null.
-            using (Stream reader = GetResourceStream(asmName, context))
+            using (Stream reader = GetResourceStream(asmName, resourceName))
             {
                 okFlag = IO.FileUtility.SaveBinaryStream(reader, fileName);
             }
@@ -138,9 +138,9 @@ namespace TalbeRel
         /// アセンブリに埋め込まれたリソースのStreamを得ます。
         /// </summary>
         /// <param name="asmName"></param>
-        /// <param name="context"></param>
+        /// <param name="resourceName"></param>
         /// <returns></returns>
-        public static Stream GetResourceStream(String asmName, String context)
+        public static Stream GetResourceStream(String asmName, String resourceName)
         {
             Assembly asm = null;
             try
@@ -155,7 +155,7 @@ namespace TalbeRel
 
             // Null when the assembly has no resource with exactly this name; the caller owns the
             // returned stream and must dispose it.
-            return asm.GetManifestResourceStream(context);
+            return asm.GetManifestResourceStream(resourceName);
         }
     }
 }

@@ -150,8 +150,8 @@ namespace TalbeRel.ProcessUtil
             }
             // IsWindowEnabled is false both for an invalid handle and for a disabled window;
             // either returns false here.
-            bool windowActive = Win32API.IsWindowEnabled(hWnd);
-            if (!windowActive) // invalid window or already closing
+            bool windowEnabled = Win32API.IsWindowEnabled(hWnd);
+            if (!windowEnabled) // invalid window or already closing
             {
                 return false;
             }
