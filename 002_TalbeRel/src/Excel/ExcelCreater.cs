@@ -171,20 +171,20 @@ namespace TalbeRel.Excel
                 int nColumn = 0;
                 foreach (ColInf ci in cis)
                 {
-                    var bookChar = String.Empty;
+                    var address = String.Empty;
                     if (nColumn < 26)
                     {
                         var letter = (Char)(nColumn++ + Convert.ToInt32('A'));
-                        bookChar = letter.ToString() + pagesetterRow.ToString();
+                        address = letter.ToString() + pagesetterRow.ToString();
                     }
                     else
                     {
                         var firstLetter = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
                         var secondLetter = (Char)(nColumn % 26 + Convert.ToInt32('A'));
-                        bookChar = firstLetter.ToString() + secondLetter.ToString() + pagesetterRow.ToString();
+                        address = firstLetter.ToString() + secondLetter.ToString() + pagesetterRow.ToString();
                         nColumn++;
                     }
-                    var c = xlCreator.Cell(bookChar);
+                    var c = xlCreator.Cell(address);
                     if (ci.ColWidth > 0)
                     {
                         c.ColWidth = ci.ColWidth;
@@ -223,20 +223,20 @@ namespace TalbeRel.Excel
                 int nColumn = 0;
                 foreach (ColInf ci in cis)
                 {
-                    var xlChar = String.Empty;
+                    var address = String.Empty;
                     if (nColumn < 26)
                     {
                         var letter = (Char)(nColumn++ + Convert.ToInt32('A'));
-                        xlChar = letter.ToString() + nRow.ToString();
+                        address = letter.ToString() + nRow.ToString();
                     }
                     else
                     {
                         var firstLetter = (Char)(nColumn / 26 + Convert.ToInt32('A') - 1);
                         var secondLetter = (Char)(nColumn % 26 + Convert.ToInt32('A'));
-                        xlChar = firstLetter.ToString() + secondLetter.ToString() + nRow.ToString();
+                        address = firstLetter.ToString() + secondLetter.ToString() + nRow.ToString();
                         nColumn++;
                     }
-                    var c = xlCreator.Cell(xlChar);
+                    var c = xlCreator.Cell(address);
                     c.Attr.PosHorz = GetPosHorz(ci.Alignment);
                     var val = GetObjValue(itr.Current, ci.KeyName);
                     switch (ci.FormatLocal)

@@ -31,7 +31,6 @@ namespace TalbeRel.Excel
 
             var tmpPath = Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString() + ".xls");
             //新たに作成
-            var xlCreatorFile = path;
 
             switch (type)
             {
@@ -57,7 +56,7 @@ namespace TalbeRel.Excel
                     break;
             }
 
-            if(string.IsNullOrEmpty(xlCreatorFile) || string.IsNullOrEmpty(Path.GetDirectoryName(xlCreatorFile)))
+            if(string.IsNullOrEmpty(path) || string.IsNullOrEmpty(Path.GetDirectoryName(path)))
             {
                 throw new Exception("保存パスが指定されていません。");
             }
@@ -65,12 +64,12 @@ namespace TalbeRel.Excel
             //変数に保管しておいたパスに移動
             try
             {
-                if (File.Exists(xlCreatorFile))
+                if (File.Exists(path))
                 {
-                    File.Delete(xlCreatorFile);
+                    File.Delete(path);
                 }
 
-                File.Copy(tmpPath, xlCreatorFile);
+                File.Copy(tmpPath, path);
                 File.Delete(tmpPath);
             }
             catch
