@@ -507,17 +507,17 @@ namespace TalbeRel.IO
         /// <returns></returns>
         public string[] GetSubDirectoryList()
         {
-            string[] filePathArray = System.IO.Directory.GetDirectories(AbsoluteFile);
+            string[] dirPathArray = System.IO.Directory.GetDirectories(AbsoluteFile);
 
-            if (filePathArray.Length < 1)
+            if (dirPathArray.Length < 1)
             {
                 return new string[0];
             }
 
-            string[] dirArray = new string[filePathArray.Length];
-            for (int i = 0; i < filePathArray.Length; i++)
+            string[] dirArray = new string[dirPathArray.Length];
+            for (int i = 0; i < dirPathArray.Length; i++)
             {
-                dirArray[i] = Path.GetFileName(filePathArray[i]);
+                dirArray[i] = Path.GetFileName(dirPathArray[i]);
             }
 
             return dirArray;
