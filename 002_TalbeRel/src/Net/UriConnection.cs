@@ -327,8 +327,7 @@ namespace TalbeRel.Net {
             }
 
             try {
-                WebHeaderCollection headers = mResponse.Headers;
-                return headers.ToString();
+                return mResponse.Headers.ToString();
             } catch {
                 return null;
             }

@@ -58,8 +58,7 @@ namespace TalbeRel.Logging.Provider {
 
             // Reads appSettings key "LegalLogProviderName"; if it is absent or empty, no default
             // provider is set.
-            string dpName = GetDefaultLogProviderName();
-            SetDefaultLogProvider(dpName);
+            SetDefaultLogProvider(GetDefaultLogProviderName());
         }
 
 
