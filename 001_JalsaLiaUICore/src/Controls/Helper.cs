@@ -77,7 +77,7 @@ namespace JalsaLia.UI.Core.Controls {
                 // Depth-first search. The first match in child order wins.
                 int numVisuals = VisualTreeHelper.GetChildrenCount(ele);
                 for (int i = 0; i < numVisuals; i++) {
-                    System.Windows.DependencyObject v = (System.Windows.DependencyObject)VisualTreeHelper.GetChild(ele, i);
+                    System.Windows.DependencyObject v = VisualTreeHelper.GetChild(ele, i);
                     if ((child = FindPartByName(v, name)) != null) {
                         return child;
                     }

@@ -110,7 +110,7 @@ namespace JalsaLia.UI.Core.Controls
                         // "SM" plus K stays "SM" if no visible item starts with "SMK".
                         string lastFilterValue = this.filterValue;
                         // Digit keys are named D0 to D9, so only their digit is added.
-                        this.filterValue += e.Key <= Key.D9 ? ((int)(e.Key - Key.D0)).ToString() : e.Key.ToString().ToUpper();
+                        this.filterValue += e.Key <= Key.D9 ? (e.Key - Key.D0).ToString() : e.Key.ToString().ToUpper();
                         //search now
                         bool found = false;
                         // Items is already narrowed by the current filter. The longer prefix can
@@ -189,8 +189,7 @@ namespace JalsaLia.UI.Core.Controls
 
         private void RefreshFilter()
         {
-            ICollectionView pView = CollectionViewSource.GetDefaultView(this.ItemsSource);
-            pView.Refresh();
+            CollectionViewSource.GetDefaultView(this.ItemsSource).Refresh();
             // Keeps the list open after the view is refreshed.
             this.IsDropDownOpen = true;
         }

@@ -186,9 +186,7 @@ namespace JalsaLia.UI.Core.Controls {
             // BeginEdit returns false for read-only cells or when editing cannot start, so no
             // input control gets focus in that case.
             if (this.BeginEdit()) {
-                var info = this.CurrentCell;
-
-                var cell = info.getCell();
+                var cell = this.CurrentCell.getCell();
                 if (cell == null) return;
 
                 // A text box gets focus first; if the cell also holds a non-editable combo or a

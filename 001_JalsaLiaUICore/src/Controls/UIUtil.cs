@@ -247,8 +247,7 @@ namespace JalsaLia.UI.Core.Controls {
         public static int getColumnIndex(this DataGridCell cell) {
             // The cell is wrapped to reach its column; a cell with no column throws in the
             // overload above.
-            var info = new DataGridCellInfo(cell);
-            return info.getColumnIndex();
+            return new DataGridCellInfo(cell).getColumnIndex();
         }
         #endregion
 
