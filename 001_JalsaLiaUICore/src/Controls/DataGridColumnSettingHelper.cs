@@ -117,7 +117,7 @@ namespace JalsaLia.UI.Core.Controls
 					throw new ApplicationException("プロパティがDataGridに割り当てられていない");
 				}
 
-				DataGrid obj = (DataGrid)dpo;
+				DataGrid grid = (DataGrid)dpo;
 				
 
 				// This handler adds the ContextMenu to the elements.
@@ -133,7 +133,7 @@ namespace JalsaLia.UI.Core.Controls
 				// When the header presenter is not yet in the visual tree, the menu is injected
 				// through ColumnHeaderStyle instead, so it is attached once the headers are
 				// created.
-				DataGridColumnHeadersPresenter header = GetColumnHeaderPresenter(obj);
+				DataGridColumnHeadersPresenter header = GetColumnHeaderPresenter(grid);
 				if (header != null)
 				{
 					//表示済みならば、直接コンテキストメニューを設定
@@ -141,19 +141,19 @@ namespace JalsaLia.UI.Core.Controls
 				}
 				else
 				{
-					if (obj.ColumnHeaderStyle == null)
+					if (grid.ColumnHeaderStyle == null)
 					{
                         //新規にスタイルを作成し、コンテキストメニューを含むスタイルを設定する
 						Style headerStyle = new Style(typeof(DataGridColumnHeader));
-						obj.ColumnHeaderStyle = headerStyle;
+						grid.ColumnHeaderStyle = headerStyle;
 						Setter setter = new Setter(FrameworkElement.ContextMenuProperty, menu);
 						headerStyle.Setters.Add(setter);
 					}
-					else if (!obj.ColumnHeaderStyle.IsSealed)
+					else if (!grid.ColumnHeaderStyle.IsSealed)
 					{
 						//スタイルが書き込み可能ならば、コンテキストメニューをスタイルに追加する
 						Setter setter = new Setter(FrameworkElement.ContextMenuProperty, menu);
-						obj.ColumnHeaderStyle.Setters.Add(setter);
+						grid.ColumnHeaderStyle.Setters.Add(setter);
 					} 
 					else
 					{
@@ -163,20 +163,20 @@ namespace JalsaLia.UI.Core.Controls
 				}
 
 				//Loadedイベントにハンドラ追加
-				obj.Loaded -= new RoutedEventHandler(DataGrid_Loaded);
-				obj.Loaded += new RoutedEventHandler(DataGrid_Loaded);
+				grid.Loaded -= new RoutedEventHandler(DataGrid_Loaded);
+				grid.Loaded += new RoutedEventHandler(DataGrid_Loaded);
 
 				//IsMouseCaptureWithinChangedイベントにハンドラ追加
-				obj.IsMouseCaptureWithinChanged -= new DependencyPropertyChangedEventHandler(DataGrid_IsMouseCaptureWithinChanged);
-				obj.IsMouseCaptureWithinChanged += new DependencyPropertyChangedEventHandler(DataGrid_IsMouseCaptureWithinChanged);
+				grid.IsMouseCaptureWithinChanged -= new DependencyPropertyChangedEventHandler(DataGrid_IsMouseCaptureWithinChanged);
+				grid.IsMouseCaptureWithinChanged += new DependencyPropertyChangedEventHandler(DataGrid_IsMouseCaptureWithinChanged);
 
 				//ソート変更時にハンドラ追加
-				obj.Sorting -= new DataGridSortingEventHandler(DataGrid_Sorting);
-				obj.Sorting += new DataGridSortingEventHandler(DataGrid_Sorting);
+				grid.Sorting -= new DataGridSortingEventHandler(DataGrid_Sorting);
+				grid.Sorting += new DataGridSortingEventHandler(DataGrid_Sorting);
 
 				//カラム配置変更時にハンドラ追加
-				obj.ColumnReordered -= new EventHandler<DataGridColumnEventArgs>(DataGrid_ColumnReordered);
-				obj.ColumnReordered += new EventHandler<DataGridColumnEventArgs>(DataGrid_ColumnReordered);
+				grid.ColumnReordered -= new EventHandler<DataGridColumnEventArgs>(DataGrid_ColumnReordered);
+				grid.ColumnReordered += new EventHandler<DataGridColumnEventArgs>(DataGrid_ColumnReordered);
 			}
 			catch (Exception ex)
 			{
