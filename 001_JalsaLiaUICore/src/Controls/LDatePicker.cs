@@ -168,14 +168,14 @@ namespace JalsaLia.UI.Core.Controls {
         /// </summary>
         private void LDatePicker_PreviewKeyDown(object sender, KeyEventArgs e) {
             if (e.Key == Key.Return) {
-                DatePicker cltCtrl = sender as DatePicker;
-                if (cltCtrl != null) {
+                DatePicker picker = sender as DatePicker;
+                if (picker != null) {
                     try {
-                        string text = cltCtrl.Text;
+                        string text = picker.Text;
                         string hankakuText = StringUtility.ZenkakuToHankaku(text);
                         DateTime date;
                         if (hankakuText != text && DateTime.TryParse(hankakuText, out date)) {
-                            cltCtrl.Text = hankakuText;
+                            picker.Text = hankakuText;
                         }
                     }
                     catch { }
@@ -187,14 +187,14 @@ namespace JalsaLia.UI.Core.Controls {
         /// ordinary LostFocus handling.
         /// </summary>
         private void LDatePicker_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) {
-            DatePickerTextBox cltSender = e.OldFocus as DatePickerTextBox;
-            if (cltSender != null) {
+            DatePickerTextBox textBox = e.OldFocus as DatePickerTextBox;
+            if (textBox != null) {
                 try {
-                    string text = cltSender.Text;
+                    string text = textBox.Text;
                     string hankakuText = StringUtility.ZenkakuToHankaku(text);
                     DateTime date;
                     if (hankakuText != text && DateTime.TryParse(hankakuText, out date)) {
-                        cltSender.Text = hankakuText;
+                        textBox.Text = hankakuText;
                     }
                 }
                 catch { }
