@@ -194,7 +194,7 @@ namespace JalsaLia.UI.Core.Controls
                 time = time.Trim().ToUpper();
 
                 //下午
-                bool noon = false;
+                bool afternoon = false;
                 //上午
                 bool morning = false;
 
@@ -210,7 +210,7 @@ namespace JalsaLia.UI.Core.Controls
                 if (time.IndexOf("PM") >= 0)
                 {
                     time = time.Substring(time.IndexOf("PM") + 2);
-                    noon = true;
+                    afternoon = true;
                 }
 
                 //找到”:”開始解析
@@ -218,12 +218,12 @@ namespace JalsaLia.UI.Core.Controls
                 {
                     // The colon must not be the first character. ":30" takes the whole-hour branch
                     // below, fails to parse and gives "00:00".
-                    int itmp = 0;
+                    int parsed = 0;
 
                     //解析整數,無法解析則為0
-                    if (int.TryParse(time.Substring(0, time.IndexOf(":")), out itmp))
+                    if (int.TryParse(time.Substring(0, time.IndexOf(":")), out parsed))
                     {
-                        hour = itmp;
+                        hour = parsed;
                     }
 
                     //分
@@ -232,9 +232,9 @@ namespace JalsaLia.UI.Core.Controls
                     if (MinuteLen > 0)
                     {
                         //解析整數,無法解析則為0
-                        if (int.TryParse(time.Substring(time.IndexOf(":") + 1, MinuteLen), out itmp))
+                        if (int.TryParse(time.Substring(time.IndexOf(":") + 1, MinuteLen), out parsed))
                         {
-                            minute = itmp;
+                            minute = parsed;
                         }
                     }
                 }
@@ -253,11 +253,11 @@ namespace JalsaLia.UI.Core.Controls
                 }
 
                 //代表下午,小時直接補上12 (PM 12 is noon, AM 12 is midnight)
-                if (noon && hour != 12)
+                if (afternoon && hour != 12)
                 {
                     hour += 12;
                 }
-                else if (morning && !noon && hour == 12)
+                else if (morning && !afternoon && hour == 12)
                 {
                     hour = 0;
                 }
@@ -456,10 +456,10 @@ namespace JalsaLia.UI.Core.Controls
             if (txbTime != null && txbTime.Name == "TimeBox")
             {
                 //修正後的時間字串
-                string cTime = GetFixTimeString(txbTime.Text);
+                string fixedTime = GetFixTimeString(txbTime.Text);
 
                 //空字串
-                if (string.IsNullOrEmpty(cTime))
+                if (string.IsNullOrEmpty(fixedTime))
                 {
                     // Input that normalizes to "00:00" is cleared when CanMidnight is false. This
                     // includes "24", "abc" and "00:00" itself.
@@ -468,7 +468,7 @@ namespace JalsaLia.UI.Core.Controls
                 else
                 {
                     //凌晨時分且設定為不出現
-                    if (cTime == "00:00")
+                    if (fixedTime == "00:00")
                     {
                         //不接受凌晨
                         if (!CanMidnight)
