@@ -27,8 +27,7 @@ namespace JalsaLia.Model.Style
             foreach (XmlNode xn in nodeList)
             {
                 itemStr = String.Empty;
-                bool ret = EvalNodeStyle(xn, style, ref itemStr);
-                if (ret)
+                if (EvalNodeStyle(xn, style, ref itemStr))
                 {
                     if (result != String.Empty && itemStr != String.Empty)
                     {
@@ -51,18 +50,18 @@ namespace JalsaLia.Model.Style
             if (node == null) return false;
 
             string xname = string.Empty;
-            string hensuuBody = string.Empty;
+            string hensuuStyle = string.Empty;
 
             // A variable gives a node path and the style for it. The node is found by xName under
             // this node and rendered recursively with that style, so variables can reach through
             // nested containers.
-            HensuuUtility.Analyze(hensuuFull, ref xname, ref hensuuBody);
+            HensuuUtility.Analyze(hensuuFull, ref xname, ref hensuuStyle);
             XmlNode relative = getRelativeNode(node, xname);
             // An unresolved path fails the variable, and with it the enclosing container.
             if (relative == null)  return false;
 
             string rel_result = string.Empty;
-            if (! EvalNodeStyle(relative, hensuuBody, ref rel_result)) return false;
+            if (! EvalNodeStyle(relative, hensuuStyle, ref rel_result)) return false;
 
             result = rel_result;
 
@@ -238,15 +237,13 @@ namespace JalsaLia.Model.Style
             if (node == null) return false;
             if (node.NodeType != XmlNodeType.Element) return false;
 
-            bool ret = true;
             // InnerText joins the text of all descendants, so markup inside an item is flattened
             // before formatting.
             string source = node.InnerText;
 
             string xdomain = HensuuUtility.GetXmlAttributeValue(node, "xDomain");
 
-            ret = ApplySystemStyle(xdomain, source, style, ref result);
-            return ret;
+            return ApplySystemStyle(xdomain, source, style, ref result);
         }
         #endregion
 
@@ -401,8 +398,7 @@ namespace JalsaLia.Model.Style
                     // An unknown style retries with the domain's default style. For the recursion
                     // to end, that default must be one of the cases above. The other formatters
                     // below work the same way.
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("時刻");
-                    return applyTime(source, tmp_style, ref result);
+                    return applyTime(source, StyleFactory.Instance.GetDefaultStyle("時刻"), ref result);
             }
 
             return true;
@@ -446,8 +442,7 @@ namespace JalsaLia.Model.Style
                     {
                         // An empty date still prints the current era with blank fields to fill in
                         // by hand: full-width spaces here, half-width in the 半角 styles.
-                        DateTime now = DateTime.Today;
-                        out_St = now.ToString("gg", ci) + "　　年　　月　　日";
+                        out_St = DateTime.Today.ToString("gg", ci) + "　　年　　月　　日";
                         break;
                     }
                     // The date is formatted first and then widened, so every digit comes out
@@ -560,8 +555,7 @@ namespace JalsaLia.Model.Style
                     break;
 
                 default:
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("日付");
-                    return applyDate(source, tmp_style, ref result);
+                    return applyDate(source, StyleFactory.Instance.GetDefaultStyle("日付"), ref result);
             }
 
             result = out_St;            
@@ -660,8 +654,7 @@ namespace JalsaLia.Model.Style
                     out_St = dec.ToString();
                     break;
                 default:
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("金額");
-                    return applyCurrency(source, tmp_style, ref result);
+                    return applyCurrency(source, StyleFactory.Instance.GetDefaultStyle("金額"), ref result);
             }
             result = out_St;
             return true;
@@ -694,8 +687,7 @@ namespace JalsaLia.Model.Style
                     break;
 
                 default:
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("数値");
-                    return applyNumber(source, tmp_style, ref result);
+                    return applyNumber(source, StyleFactory.Instance.GetDefaultStyle("数値"), ref result);
             }
             result = out_St;
             return true;
@@ -716,8 +708,7 @@ namespace JalsaLia.Model.Style
                         source, Microsoft.VisualBasic.VbStrConv.Wide, 0);
                     break;
                 default:
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("番号");
-                    return applyDigit(source, tmp_style, ref result);
+                    return applyDigit(source, StyleFactory.Instance.GetDefaultStyle("番号"), ref result);
             }
             return true;
         }
@@ -735,20 +726,20 @@ namespace JalsaLia.Model.Style
             string zip_left = source;
             string zip_Right = string.Empty;
 
-            string tmp_source = Microsoft.VisualBasic.Strings.StrConv(
+            string narrowSource = Microsoft.VisualBasic.Strings.StrConv(
                                 source, Microsoft.VisualBasic.VbStrConv.Narrow, 0);
 
-            if (tmp_source.Contains("-"))
+            if (narrowSource.Contains("-"))
             {
-                zip_left = StringUtility.LeftBefore(tmp_source, "-");
-                zip_Right = StringUtility.RightAfter(tmp_source, "-");
+                zip_left = StringUtility.LeftBefore(narrowSource, "-");
+                zip_Right = StringUtility.RightAfter(narrowSource, "-");
             }
-            else if (tmp_source.Length > 3)
+            else if (narrowSource.Length > 3)
             {
                 // Without a hyphen, the first three characters form the left part: "1234567" →
                 // "123" and "4567". Three or fewer characters stay whole on the left.
-                zip_left = tmp_source.Substring(0, 3);
-                zip_Right = tmp_source.Substring(3, tmp_source.Length - 3);
+                zip_left = narrowSource.Substring(0, 3);
+                zip_Right = narrowSource.Substring(3, narrowSource.Length - 3);
             }
 
             // Padding with spaces to 3 and 4 keeps the layout fixed: "12" → "12 -    ". It also
@@ -790,8 +781,7 @@ namespace JalsaLia.Model.Style
                 case "7": out_St = zip_Right[3].ToString(); break;                
 
                 default:
-                    string tmp_style = StyleFactory.Instance.GetDefaultStyle("郵便番号");
-                    return applyZip(source, tmp_style, ref result);
+                    return applyZip(source, StyleFactory.Instance.GetDefaultStyle("郵便番号"), ref result);
             }
 
             result = out_St;
