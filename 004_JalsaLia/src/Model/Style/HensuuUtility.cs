@@ -358,8 +358,7 @@ namespace JalsaLia.Model.Style
             try
             {
                 //官署名【庁名】の所属する公証人役場    → 官署名の所属する公証人役場
-                string valued = HensuuUtility.Encapsulate(hensuu);
-                result = source.Replace(valued, value);
+                result = source.Replace(HensuuUtility.Encapsulate(hensuu), value);
             }
             catch
             {
