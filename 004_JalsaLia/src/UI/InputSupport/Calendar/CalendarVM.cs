@@ -201,25 +201,25 @@ namespace JalsaLia.UI.InputSupport.Calendar
             string s = par.ToString();
             int y = KeyDate.Year;
             int m = KeyDate.Month;
-            DateTime tpDate = DateTime.Today;
+            DateTime date = DateTime.Today;
             switch (s)
             {
                 // Year and month start/end also move the displayed month, so the picked date is
                 // visible in the grid.
-                case "年始": tpDate = new DateTime(y, 1, 1); _keyDate = tpDate; justify(); break;
-                case "年末": tpDate = new DateTime(y, 12, 31); _keyDate = tpDate; justify(); break;
-                case "月始": tpDate = new DateTime(y, m, 1); _keyDate = tpDate; justify(); break;
-                case "月末": tpDate = new DateTime(y, m, 1); tpDate = tpDate.AddMonths(1).AddDays(-1); _keyDate = tpDate; justify(); break;
-                case "今日": _keyDate = tpDate; justify(); break;
+                case "年始": date = new DateTime(y, 1, 1); _keyDate = date; justify(); break;
+                case "年末": date = new DateTime(y, 12, 31); _keyDate = date; justify(); break;
+                case "月始": date = new DateTime(y, m, 1); _keyDate = date; justify(); break;
+                case "月末": date = new DateTime(y, m, 1); date = date.AddMonths(1).AddDays(-1); _keyDate = date; justify(); break;
+                case "今日": _keyDate = date; justify(); break;
                 // Undecided and blank set only the selected date to a sentinel; the grid stays on
                 // the current month.
-                case "(未定)": tpDate = DateTimeConstant.DATE_UNDEFINED; break;
-                case "空白": tpDate = DateTimeConstant.DATE_EMPTY; break;
+                case "(未定)": date = DateTimeConstant.DATE_UNDEFINED; break;
+                case "空白": date = DateTimeConstant.DATE_EMPTY; break;
 
 
             }
             // Unrecognised keywords select today without moving the grid.
-            SelectedDate = tpDate;
+            SelectedDate = date;
 
 
         }

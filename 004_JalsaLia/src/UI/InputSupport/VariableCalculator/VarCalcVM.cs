@@ -183,11 +183,11 @@ namespace JalsaLia.UI.InputSupport.VariableCalculator
 
             foreach (KeyValuePair<string, string> item in this._ctx.FormulaList)
             {
-                string expr = string.Empty;
+                string errMsg = string.Empty;
                 decimal res = 0;
                 // Formulas run in list order, and each result is visible to later formulas. If
                 // evaluation fails, the variable keeps its previous value.
-                if (ExprEvaluator.evalExpression(item.Value, values, out res, out expr)) values[item.Key] = res.ToString("G");
+                if (ExprEvaluator.evalExpression(item.Value, values, out res, out errMsg)) values[item.Key] = res.ToString("G");
             }
 
             // Writing values back raises Value changes, so recalculation is frozen until all
