@@ -255,8 +255,7 @@ namespace JalsaLia.Model
             {
                 // Unescaping runs after parsing, so an escaped quote ("$b") never toggles quoting.
                 // "$b" becomes '"' and "$M$J" becomes a newline.
-                string cv = UnEscape(kvp.Value);
-                resultSet.SetValue(kvp.Key, cv);
+                resultSet.SetValue(kvp.Key, UnEscape(kvp.Value));
             }
 
             return resultSet;

@@ -141,8 +141,7 @@ namespace JalsaLia.UI.InputSupport.Calculator
         {
             get {
                 // The M mark appears only while memory is non-zero.
-                string result = CastUtility.ToDecimal(_memory) == 0 ? "" : "M";
-                return result;
+                return CastUtility.ToDecimal(_memory) == 0 ? "" : "M";
             }
         }
         

@@ -51,8 +51,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
                     {
                         // Only "gray" in any case is recognised; other values leave the white
                         // background.
-                        string val = att.Value.ToLower();
-                        switch(val)
+                        switch(att.Value.ToLower())
                         {
                             case "gray":
                             _background = Brushes.LightGray;
@@ -173,8 +172,7 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
                 {
                     return string.Empty;
                 }
-                string val = string.Empty;
-                return val;
+                return string.Empty;
             }
         }
         public XmlNode Node

@@ -255,8 +255,7 @@ namespace JalsaLia.UI.InputSupport.Time
         private void onSetTimeCategory(object par)
         {
             if (par == null) return;
-            string cat = par.ToString();
-            this.TimeCategory = cat;
+            this.TimeCategory = par.ToString();
         }
 
         public System.Windows.Input.ICommand SetHourCommand
@@ -306,8 +305,7 @@ namespace JalsaLia.UI.InputSupport.Time
         private void onSetMinute(object par)
         {
             if (par == null) return;
-            int val = CastUtility.ToInt(par.ToString());
-            this.Minute = val;
+            this.Minute = CastUtility.ToInt(par.ToString());
         }
 
         public System.Windows.Input.ICommand AddMinuteCommand
