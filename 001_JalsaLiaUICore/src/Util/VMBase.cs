@@ -14,8 +14,7 @@ namespace JalsaLia.UI.Core.Util
 			// With no handlers attached the event is null, so nothing is raised.
 			if (PropertyChanged != null)
 			{
-				PropertyChangedEventArgs e = new PropertyChangedEventArgs(propertyName);
-				PropertyChanged(this, e);
+				PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
 			}
 		}
 		/// <summary>
