@@ -58,16 +58,16 @@ namespace JalsaLia.UI.Core.Converter
                 // A null value or any failure in conversion or formatting is caught, and an empty
                 // string is returned.
                 double d = CastUtility.ToDouble(value.ToString());
-                string fix = @"0.";
+                string format = @"0.";
 
                 // Builds e.g. "0.00" for 2 places: 3.14159 gives "3.14", 5 gives "5.00" and .5
                 // gives "0.50".
                 for (int i = 0; i < _figure; i++)
                 {
-                    fix += @"0";
+                    format += @"0";
                 }
 
-                rv = d.ToString(fix);
+                rv = d.ToString(format);
             }
             catch
             {

@@ -84,10 +84,10 @@ namespace JalsaLia.UI.Core.Util
 
             // StreamWriter creates or overwrites the file; only its BaseStream is written, with
             // the raw RTF bytes.
-            using (var oFs = new StreamWriter(rtfFile))
+            using (var writer = new StreamWriter(rtfFile))
             {
                 // Save the document as RTF.
-                documentTextRange.Save(oFs.BaseStream, DataFormats.Rtf, true);
+                documentTextRange.Save(writer.BaseStream, DataFormats.Rtf, true);
             }
         }
     }

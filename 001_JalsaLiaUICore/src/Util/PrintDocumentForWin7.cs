@@ -127,7 +127,7 @@ namespace JalsaLia.UI.Core.Util
         {
             try
             {
-                string exepath = GetApplicationExePath();
+                string exepath = GetAssemblyPath();
                 exepath = Path.Combine(Path.GetDirectoryName(exepath), "XpsPrintDocument.exe");
                 if (File.Exists(xpsPath))
                 {
@@ -152,7 +152,7 @@ namespace JalsaLia.UI.Core.Util
             return false;
         }
 
-        private string GetApplicationExePath()
+        private string GetAssemblyPath()
         {
             return Assembly.GetExecutingAssembly().Location;
         }
