@@ -172,7 +172,8 @@ namespace JalsaLia.UI.InputSupport.NodeSelector
                 {
                     return string.Empty;
                 }
-                return string.Empty;
+                string val = string.Empty;
+                return val;
             }
         }
         public XmlNode Node
